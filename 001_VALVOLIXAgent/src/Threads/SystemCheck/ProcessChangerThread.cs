@@ -1,0 +1,81 @@
+namespace VALVOLIX.Agent.Threads.SystemCheck
+{
+    using System;
+    using System.Text;
+    using System.Text.RegularExpressions;
+
+    using VALVOLIX.Agent.Caches;
+    using VALVOLIX.Analyzer.Agent.SysCheck;
+    using VALVOLIX.Analyzer.Agent.SysCheck.Implementations;
+    using VALVOLIX.Analyzer.DataContracts;
+    using VALVOLIX.Analyzer.Rules;
+    using VALVOLIX.Common.Extensions;
+    using VALVOLIX.Common.Threads.Implementations;
+    using VALVOLIX.L10n.Properties;
+    using VALVOLIX.Contracts.DataContracts;
+
+    using Microsoft.Practices.Unity;
+
+    using NLog;
+
+    public class ProcessChangerThread : ThreadBase
+    {
+        private readonly IProcessChecker checker = new ProcessChecker();
+
+        private readonly ILogger log = LogManager.GetLogger(typeof(ProcessChangerThread).ToString());
+        
+        [Dependency]
+        public IProcessEventCache ProcessEventCache { get; set; }
+
+        [Dependency]
+        public IRuleSetProcessorFacade RuleSetProcessorFacade { get; set; }
+
+        private Regex MaskRegex { get; set; }
+
+        protected override void DoInit()
+        {
+            this.RuleSetProcessorFacade.SubscribeForChanges(this.ReInit);
+            this.ReInit();
+        }
+
+        protected override bool DoWork()
+        {
+            var res = this.checker.GetProcess();
+            if (res == null || res.Count == 0)
+            {
+                return false;
+            }
+            var info = this.RuleSetProcessorFacade.GetProcessesChangerSettings();
+            
+            this.log.Info("Мониторинг процессов, появилось новых записей: {0}.", res.Count);
+            var minSig = MonitoringMethod.ProcessesChanger.GetMinSig();
+            var sb = new StringBuilder();
+            res.ForEach(x => sb.AppendLine(x));
+            var log = sb.ToString();
+            var dm = new SpecialEventInfo
+                         {
+                             Date = DateTime.Now,
+                             Level = info.Level,
+                             SigId = minSig,
+                             Comment = Resources.ProcessChanges,
+                             Log = log
+                         };
+            this.ProcessEventCache.Add(dm);
+            
+            return false;
+        }
+
+        private void ReInit()
+        {
+            var info = this.RuleSetProcessorFacade.GetProcessesChangerSettings();
+            this.NotWork = info == null || !info.Enabled;
+            if (this.NotWork)
+            {
+                return;
+            }
+
+            this.Period = info.Period == 0 ? TimeSpan.FromSeconds(15) : TimeSpan.FromSeconds(info.Period);
+            this.MaskRegex = new Regex(info.Mask, RegexOptions.Compiled);
+        }
+    }
+}

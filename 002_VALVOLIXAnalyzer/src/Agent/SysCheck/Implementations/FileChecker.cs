@@ -1,0 +1,139 @@
+using System;
+using VALVOLIX.Analyzer.Agent.SysCheck;
+using VALVOLIX.Contracts.DataContracts;
+using NLog;
+
+using IoFile = System.IO.File;
+using IoDirectory = System.IO.Directory;
+using IoPath = System.IO.Path;
+using IoFileSystemWatcher = System.IO.FileSystemWatcher;
+using IoRenamedEventArgs = System.IO.RenamedEventArgs;
+using IoFileSystemEventArgs = System.IO.FileSystemEventArgs;
+using IoNotifyFilters = System.IO.NotifyFilters;
+
+namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
+{
+    /// <summary>
+    /// Reports file-system events under info.Path as "ChangeType - path" or "rename old to new".
+    /// The Change, Add and Delete flags choose which events are wired.
+    /// </summary>
+    public class FileChecker : IFileChecker
+    {
+        private readonly NLog.Logger log = LogManager.GetLogger(typeof (FileChecker).ToString());
+        private FileLogInfo info;
+        private bool needInit;
+        private Func<string, int> onchange;
+
+        private IoFileSystemWatcher watcher;
+
+        #region Implementation of IFileChecker
+
+
+
+        public void CheckReInit()
+        {
+
+            if (needInit)
+            {
+
+                DoInit();
+            }
+        }
+
+        public void Init(FileLogInfo info, Func<string, int> onchange)
+        {
+            this.info = info;
+            this.onchange = onchange;
+            DoInit();
+        }
+
+        /// <summary>
+        /// needInit is left unchanged, so a pending retry still happens on the next CheckReInit.
+        /// </summary>
+        public void Stop()
+        {
+            if (watcher == null)
+            {
+                return;
+            }
+            watcher.EnableRaisingEvents = false;
+        }
+
+        #endregion
+
+        #region Private
+
+        private void DoInit()
+        {
+            // A missing folder is not an error. needInit stays true, so CheckReInit keeps retrying
+            // until the folder exists.
+            if (!IoDirectory.Exists(info.Path))
+            {
+                needInit = true;
+                return;
+            }
+
+            try
+            {
+                // With Exclude set, every file is watched and the mask is applied in the handlers
+                // instead.
+                watcher = new IoFileSystemWatcher
+                              {
+                                  Path = info.Path,
+                                  NotifyFilter =
+                                      IoNotifyFilters.FileName | IoNotifyFilters.DirectoryName | IoNotifyFilters.LastWrite |
+                                      IoNotifyFilters.LastAccess,
+                                  Filter =
+                                      string.IsNullOrEmpty(info.Mask) || info.Exclude ? "*.*" : info.Mask,
+                                  IncludeSubdirectories = info.Recursive
+                              };
+                if (info.Change)
+                {
+                    watcher.Changed += OnChanged;
+                    watcher.Renamed += OnRenamed;
+                }
+                if (info.Add)
+                {
+                    watcher.Created += OnChanged;
+                }
+                if (info.Delete)
+                {
+                    watcher.Deleted += OnChanged;
+                }
+
+                watcher.EnableRaisingEvents = true;
+                needInit = false;
+            }
+            catch (Exception ex)
+            {
+                log.Error(ex);
+                needInit = true;
+            }
+        }
+
+        private void OnChanged(object source, IoFileSystemEventArgs e)
+        {
+            // Only the extension is compared. "*.log" becomes ".log", and any extension containing
+            // it is skipped, so "a.logx" (".logx") is skipped too. A mask without "*." is used as
+            // written.
+            if (info.Exclude && !string.IsNullOrEmpty(info.Mask) && IoPath.GetExtension(e.FullPath).Contains(info.Mask.Replace("*.", ".")))
+            {
+                return;
+            }
+            onchange(string.Format("{0} - {1}", e.ChangeType, e.FullPath));
+        }
+
+        private void OnRenamed(object source, IoRenamedEventArgs e)
+        {
+            // The old name decides. With "*.log" excluded, a.log renamed to a.txt is skipped, and
+            // a.txt renamed to a.log is reported.
+            if (info.Exclude && !string.IsNullOrEmpty(info.Mask) && IoPath.GetExtension(e.OldFullPath).Contains(info.Mask.Replace("*.", ".")))
+            {
+                return;
+            }
+            onchange(string.Format("rename {0} to {1}", e.OldFullPath, e.FullPath));
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,118 @@
+using System;
+using System.Text.RegularExpressions;
+using VALVOLIX.Analyzer.Agent.SysCheck;
+using VALVOLIX.Contracts.DataContracts;
+using NLog;
+using IoFile = System.IO.File;
+using IoDirectory = System.IO.Directory;
+using IoPath = System.IO.Path;
+using IoFileSystemWatcher = System.IO.FileSystemWatcher;
+using IoFileSystemEventArgs = System.IO.FileSystemEventArgs;
+using IoNotifyFilters = System.IO.NotifyFilters;
+
+namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
+{
+    /// <summary>
+    /// Reports each file created under path to the callback, with its full path and the Sig value
+    /// given to Init.
+    /// </summary>
+    public class FileHashChecker
+    {
+        #region Fields
+
+        private readonly NLog.Logger log = LogManager.GetLogger(typeof (FileHashChecker).ToString());
+        private FileLogInfo info;
+        private bool needInit;
+        private Func<string, int, int> onchange;
+        private string path;
+        private Regex Reg;
+        private IoFileSystemWatcher watcher;
+        private int Sig;
+
+        #endregion
+
+        #region Public
+
+        public void CheckReInit()
+        {
+           
+            // needInit is true only after DoInit threw. Otherwise this call does nothing.
+            if (needInit)
+            {
+                
+                DoInit();
+            }
+           
+        }
+
+        public void Init(FileLogInfo info, string path, int sig, Func<string, int, int> onchange)
+        {
+            this.path = path;
+            this.Sig = sig;
+            this.info = info;
+            this.onchange = onchange;
+            DoInit();
+            
+        }
+
+        public void Stop()
+        {
+            if (watcher == null)
+            {
+                return;
+            }
+            watcher.EnableRaisingEvents = false;
+        }
+
+        #endregion
+
+        #region Private
+
+        private void DoInit()
+        {
+            try
+            {
+                // With Exclude set, the watcher takes every file ("*.*") and Mask becomes an
+                // exclusion pattern instead. An empty Mask also means every file.
+                watcher = new IoFileSystemWatcher
+                {
+                    Path = path,
+                    NotifyFilter = IoNotifyFilters.FileName | IoNotifyFilters.LastWrite | IoNotifyFilters.LastAccess,
+                    Filter =
+                        string.IsNullOrEmpty(info.Mask) || info.Exclude ? "*.*" : info.Mask,
+                    IncludeSubdirectories = info.Recursive
+                };
+                if (info.Exclude)
+                {
+                    // Mask is used as raw regular-expression syntax, anchored to the whole name.
+                    // An invalid pattern throws here, and the catch marks the checker for re-init.
+                    Reg = new Regex("^" + info.Mask + "$");
+                }
+                    // Only creation is subscribed, despite the handler's name. Changes and
+                    // deletions are not reported.
+                    watcher.Created += OnChanged;
+                    watcher.EnableRaisingEvents = true;
+                needInit = false;
+            }
+            catch (Exception ex)
+            {
+                log.Error(ex);
+                needInit = true;
+            }
+        }
+
+        private void OnChanged(object source, IoFileSystemEventArgs e)
+        {
+            log.Debug(string.Format("пришел файл :{0}", e.FullPath));
+            // Matched against e.Name, which is relative to the watched path and includes the
+            // subfolder when IncludeSubdirectories is on.
+            if (info.Exclude && !string.IsNullOrEmpty(info.Mask) && Reg.IsMatch(e.Name))
+            {
+                return;
+            }
+            onchange(e.FullPath, Sig);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,182 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Management;
+using System.Security.AccessControl;
+using System.Security.Principal;
+using VALVOLIX.Common.Helpers;
+using VALVOLIX.Contracts.Agent.AuditPolicy;
+using Microsoft.Win32;
+using Helpers.Utils.Registry;
+using NLog;
+
+namespace VALVOLIX.Analyzer.Processors.Implementations
+{
+   public class RegistryPolicyProcessor
+   {
+      #region [ private fields ]
+
+      private readonly Logger log = NLog.LogManager.GetLogger(typeof(RegistryPolicyProcessor).ToString());
+
+      #endregion
+
+      #region [ private methods ]
+
+      private void AddRule(RegistryAudit registryAudit, SecurityIdentifier everyone)
+      {
+         try
+         {
+            var registryKey = RegistryHelper.GetKey(registryAudit.ControledPath);
+            if(registryKey == null)
+               return;
+            RegistrySecurity oldRegistrySecurity = new RegistrySecurity();
+            var newRegistryRights = this.GetRegistryRights(registryAudit.Items.Where(x => x.Succeed).ToList());
+            if (!newRegistryRights.HasValue)
+               return;
+            var tuple = this.GetFlags(registryAudit.ApplianceMode);
+            // The security object written holds only this single Success audit rule for Everyone.
+            // It starts from a new RegistrySecurity, not the key's current one.
+            oldRegistrySecurity.AddAuditRule(new RegistryAuditRule(everyone, newRegistryRights.Value, tuple.Item1, tuple.Item2, AuditFlags.Success));
+            this.SetAccessControlToKey(registryKey, oldRegistrySecurity);
+            foreach (var exceptionPath in registryAudit.ExceptionPaths)
+            {
+               // Exception paths have their Everyone audit rules purged after the rule is set.
+               // RemoveRule reads only ControledPath, so the mode and items passed here have no
+               // effect.
+               this.RemoveRule(new RegistryAudit { ControledPath = exceptionPath, ApplianceMode = RegistryAuditApplianceMode.OnlyCurrentKey, Items = registryAudit.Items }, everyone);
+            }
+         }
+         catch(Exception e)
+         {
+            this.log.Error(e);
+         }
+      }
+
+      private Tuple<InheritanceFlags, PropagationFlags> GetFlags(RegistryAuditApplianceMode mode)
+      {
+         // OnlySubkeys is inherited by subkeys but not applied to the key itself.
+         if (mode == RegistryAuditApplianceMode.OnlySubkeys)
+         {
+            return new Tuple<InheritanceFlags, PropagationFlags>(InheritanceFlags.ContainerInherit, PropagationFlags.InheritOnly);
+         }
+         if (mode == RegistryAuditApplianceMode.OnlyCurrentKey)
+         {
+            return new Tuple<InheritanceFlags, PropagationFlags>(InheritanceFlags.ObjectInherit, PropagationFlags.None);
+         }
+         // Any other mode applies to the key and all its descendants.
+         return new Tuple<InheritanceFlags, PropagationFlags>(InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.None);
+      }
+
+      private RegistryRights? GetRegistryRights(List<AuditPolicyItem> policyItems)
+      {
+         // Rights from each succeeding item are OR'd together. For example, POLICY_REG_READ and
+         // POLICY_REG_CHANGE give QueryValues | SetValue. OR-ing the first element twice changes
+         // nothing. An empty list gives null, and no rule is added.
+         var rights = policyItems.Select(x => this.GetPolicyType(x.Type)).ToList();
+         if (rights.Count == 0)
+            return null;
+         var result = rights.First();
+         foreach (var registryRightse in rights)
+         {
+            result = result | registryRightse;
+         }
+         return result;
+      }
+
+      private void RemoveRule(RegistryAudit item, SecurityIdentifier everyone)
+      {
+         try
+         {
+            var registryKey = RegistryHelper.GetKey(item.ControledPath);
+            if (registryKey == null)
+               return;
+            RegistrySecurity oldRegistrySecurity = new RegistrySecurity();
+            // Writes a fresh security object whose only content is the purge of Everyone audit
+            // rules.
+            oldRegistrySecurity.PurgeAuditRules(everyone);
+            this.SetAccessControlToKey(registryKey, oldRegistrySecurity);
+         }
+         catch (Exception ex)
+         {
+            this.log.Error(ex);
+         }
+      }
+
+      private void SetAccessControlToKey(RegistryKey key, RegistrySecurity rs)
+      {
+         key.SetAccessControl(rs);
+      }
+
+      #endregion
+
+      #region [ public methods ]
+
+      public void Apply(List<RegistryAudit> oldPolicy, List<RegistryAudit> newPolicy)
+      {
+         try
+         {
+            // Every rule added or purged here is tied to the Everyone SID.
+            SecurityIdentifier everyone = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
+            // A null old policy is treated as empty, so every new entry is added.
+            oldPolicy = oldPolicy ?? new List<RegistryAudit>();
+            foreach (var registryAuditForRemove in oldPolicy.Where(x => newPolicy.All(y => y.ControledPath != x.ControledPath)).ToList())
+            {
+               this.RemoveRule(registryAuditForRemove, everyone);
+            }
+            foreach (var registryAuditForAdd in newPolicy.Where(x => oldPolicy.All(y => y.ControledPath != x.ControledPath)).ToList())
+            {
+               this.AddRule(registryAuditForAdd, everyone);
+            }
+            // A new entry counts as modified when IsEquals fails against at least one old entry.
+            // Its old entries with the same path are purged, then it is re-added.
+            var modifyNewAudit = newPolicy.Where(x => oldPolicy.Any(y => !AuditPolicyHelper.IsEquals(x, y))).ToList();
+            if (modifyNewAudit.Count == 0)
+               return;
+            foreach (var oldItem in oldPolicy.Where(x => modifyNewAudit.Any(y => y.ControledPath == x.ControledPath)).ToList())
+            {
+               this.RemoveRule(oldItem, everyone);
+            }
+            foreach (var newItem in modifyNewAudit)
+            {
+               this.AddRule(newItem, everyone);
+            }
+         }
+         catch (Exception e)
+         {
+            this.log.Error(e);
+         }
+      }
+
+      public RegistryRights GetPolicyType(AuditPolicyItemType policyType)
+      {
+         switch (policyType)
+         {
+            case AuditPolicyItemType.POLICY_REG_MANAGE_KEY_FLAGS:
+               return RegistryRights.FullControl;
+            case AuditPolicyItemType.POLICY_REG_READ:
+               return RegistryRights.QueryValues;
+            case AuditPolicyItemType.POLICY_REG_CHANGE:
+               return RegistryRights.SetValue;
+            case AuditPolicyItemType.POLICY_REG_CREATE_SUB_KEY:
+               return RegistryRights.CreateSubKey;
+            case AuditPolicyItemType.POLICY_REG_ENUMERATE_SUB_KEYS:
+               return RegistryRights.EnumerateSubKeys;
+            case AuditPolicyItemType.POLICY_REG_NOTIFY:
+               return RegistryRights.Notify;
+            case AuditPolicyItemType.POLICY_REG_CREATE_LINK:
+               return RegistryRights.CreateLink;
+            case AuditPolicyItemType.POLICY_REG_DELETE:
+               return RegistryRights.Delete;
+            case AuditPolicyItemType.POLICY_REG_MANAGE_PERMISSIONS:
+               return RegistryRights.ChangePermissions;
+            case AuditPolicyItemType.POLICY_REG_OWNER:
+               return RegistryRights.TakeOwnership;
+            // Unlisted types fall back to ReadPermissions.
+            default:
+               return RegistryRights.ReadPermissions;
+         }
+      }
+
+      #endregion
+   }
+}

@@ -1,0 +1,9 @@
+using VALVOLIX.Contracts.DataContracts;
+
+namespace VALVOLIX.Common.Abstract.Parsers
+{
+    public interface IRulePackParser
+    {
+        RulesConfig GetRulesConfig(string path, bool isRequired);
+    }
+}

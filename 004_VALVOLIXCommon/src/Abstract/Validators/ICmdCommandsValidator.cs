@@ -1,0 +1,7 @@
+namespace VALVOLIX.Common.Abstract.Validators
+{
+    public interface ICmdCommandsValidator
+    {
+        bool IsValid(string command);
+    }
+}

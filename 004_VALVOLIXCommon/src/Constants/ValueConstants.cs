@@ -1,0 +1,7 @@
+namespace VALVOLIX.Common.Constants
+{
+    public static class ValueConstants
+    {
+        public const string PasswordReplacer = "******";
+    }
+}

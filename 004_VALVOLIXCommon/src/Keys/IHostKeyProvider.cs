@@ -1,0 +1,9 @@
+using System;
+
+namespace VALVOLIX.Common.Keys
+{
+    public interface IHostKeyProvider
+    {
+        string GetById(Guid id, bool needCrypt);
+    }
+}

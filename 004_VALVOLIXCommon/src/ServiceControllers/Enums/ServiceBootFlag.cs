@@ -1,0 +1,11 @@
+namespace VALVOLIX.Common.ServiceControllers.Enums
+{
+    public enum ServiceBootFlag
+    {
+        Start = 0x00000000,
+        SystemStart = 0x00000001,
+        AutoStart = 0x00000002,
+        DemandStart = 0x00000003,
+        Disabled = 0x00000004
+    }
+}

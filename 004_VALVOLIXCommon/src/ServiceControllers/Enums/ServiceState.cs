@@ -1,0 +1,15 @@
+namespace VALVOLIX.Common.ServiceControllers.Enums
+{
+    public enum ServiceState
+    {
+        Unknown = -1,
+        NotFound = 0,
+        Stopped = 1,
+        StartPending = 2,
+        StopPending = 3,
+        Running = 4,
+        ContinuePending = 5,
+        PausePending = 6,
+        Paused = 7
+    }
+}

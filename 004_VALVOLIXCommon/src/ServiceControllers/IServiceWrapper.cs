@@ -1,0 +1,16 @@
+namespace VALVOLIX.Common.ServiceControllers {
+    public interface IServiceWrapper {
+        
+        string DisplayName {
+            get;
+        }
+        
+        string Name {
+            get;
+        }
+        
+        string Path {
+            get;
+        }
+    }
+}

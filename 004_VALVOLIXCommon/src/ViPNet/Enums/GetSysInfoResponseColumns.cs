@@ -1,0 +1,45 @@
+namespace VALVOLIX.Common.ViPNet.Enums
+{
+    public enum GetSysInfoResponseColumns
+    {
+        GINFO_ID = 1,
+        GINFO_TYPE = 2,
+        GINFO_PVER = 3,
+        GINFO_DEMVER = 4,
+        GINFO_DRVVER = 5,
+        GINFO_PACKTYPE = 6,
+        GINFO_NAME = 7,
+        GINFO_SID = 8,
+        GINFO_DUDP = 9,
+        GINFO_DUDP_ALWAYSUSESERVER = 10,
+        GINFO_DUDP_TIMEOUT = 11,
+        GINFO_ASSTATE = 12,
+        GINFO_MAXADAPTERS = 13,
+        GINFO_DUDP_FWDID = 14,
+        GINFO_SUDP_FIXNAT = 15,
+        GINFO_LOGVER = 16,
+        GINFO_TIME_UTC = 18,
+        GINFO_TIME_LOC = 19,
+        GINFO_TIMEZONE = 20,
+        GINFO_DAYLIGHT = 21,
+        GINFO_DSTBIAS = 22,
+        GINFO_STARTTIME = 23,
+        GINFO_ABN_ID = 24,
+        GINFO_ABN_NAME = 25,
+        GINFO_NET_NUM = 26,
+        GINFO_LIC_OWNER = 27,
+        GINFO_USERNAME = 28,
+        GINFO_NETNAME = 29,
+        GINFO_IPONLY = 30,
+        GINFO_HOSTNAME = 31,
+        GINFO_OSVER = 32,
+        GINFO_STATEWATCHER_MAXNODES = 33,
+        GINFO_NEEDAUTH = 34,
+        GINFO_CRYPTAUTH = 35,
+        GINFO_CRYPTKEY = 36,
+        GIINFO_USERACT = 37,
+        GINFO_UNIFIEDLOG = 38,
+        GINFO_MAX_DATE_LICENSE = 40
+
+    }
+}
