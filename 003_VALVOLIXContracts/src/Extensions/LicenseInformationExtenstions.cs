@@ -35,10 +35,10 @@ namespace VALVOLIX.Contracts.Extensions
 				break;
 
 				case LicenseState.NotActivated:
-				// A license that is not activated still reports Demo while its activation-free
+				// A license that is not activated still reports ActivationFreePeriod while its activation-free
 				// period lasts.
 				licenseState = licenseInfo.IsStillActivationFreePeriod()
-					? ValidationLicenseStates.Demo
+					? ValidationLicenseStates.ActivationFreePeriod
 					: ValidationLicenseStates.NotActivated;
 				break;
 

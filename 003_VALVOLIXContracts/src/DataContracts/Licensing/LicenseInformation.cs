@@ -110,7 +110,7 @@ namespace VALVOLIX.Contracts.DataContracts.Licensing
 
         public bool IsEmpty()
         {
-            return State == LicenseState.Empty ||
+            return State == LicenseState.None ||
                    State == LicenseState.Undefined;
         }
 
