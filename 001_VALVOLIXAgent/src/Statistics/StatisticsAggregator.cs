@@ -9,7 +9,7 @@ using VALVOLIX.Analyzer.Statistics;
 using VALVOLIX.Common.ViPNet.DataContracts;
 using VALVOLIX.Contracts.Agent;
 using VALVOLIX.Agent.Settings;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 
 namespace VALVOLIX.Agent.Statistics

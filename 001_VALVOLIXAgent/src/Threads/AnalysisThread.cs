@@ -1,7 +1,7 @@
 using VALVOLIX.Analyzer.Processors;
 using VALVOLIX.Agent.Caches;
 using VALVOLIX.Common.Threads.Implementations;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 
 namespace VALVOLIX.Agent.Threads

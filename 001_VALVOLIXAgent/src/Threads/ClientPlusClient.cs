@@ -3,7 +3,7 @@ using VALVOLIX.Agent.Plus;
 using VALVOLIX.Agent.Plus.Client;
 using VALVOLIX.Agent.Settings;
 using VALVOLIX.Contracts.Agent;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using Thrift.Protocol;
 using Thrift.Transport;

@@ -6,7 +6,7 @@ using VALVOLIX.Analyzer.Statistics;
 using VALVOLIX.Analyzer.DataContracts;
 using VALVOLIX.Common.Threads.Implementations;
 using VALVOLIX.L10n.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 
 namespace VALVOLIX.Agent.Threads

@@ -8,7 +8,7 @@ using VALVOLIX.Common.ServiceControllers.Enums;
 using VALVOLIX.Common.ServiceControllers.Implementations;
 using VALVOLIX.Common.Threads.Implementations;
 using VALVOLIX.L10n.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 
 namespace VALVOLIX.Agent.Threads

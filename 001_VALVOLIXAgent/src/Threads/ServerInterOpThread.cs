@@ -4,7 +4,7 @@ using VALVOLIX.Agent.Communications;
 using VALVOLIX.Agent.Settings;
 using VALVOLIX.Analyzer.Statistics;
 using VALVOLIX.Common.Threads.Implementations;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace VALVOLIX.Agent.Threads
 {

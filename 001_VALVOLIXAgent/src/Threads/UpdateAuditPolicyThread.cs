@@ -2,7 +2,7 @@ using System;
 using VALVOLIX.Agent.Settings;
 using VALVOLIX.Analyzer.Processors;
 using VALVOLIX.Common.Threads.Implementations;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 
 namespace VALVOLIX.Agent.Threads

@@ -2,7 +2,7 @@ using System;
 using VALVOLIX.Agent.Settings;
 using VALVOLIX.Common.ViPNet;
 using VALVOLIX.Common.Threads.Implementations;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace VALVOLIX.Agent.Threads
 {

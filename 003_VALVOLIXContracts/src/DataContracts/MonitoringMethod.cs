@@ -166,7 +166,29 @@ namespace VALVOLIX.Contracts.DataContracts
         [MaxSig(4000000)]
         [ContractResourcesLocalizedDescription("NetAgentRules_MonitoringMethod")]
         [Category("NetAgentRules")]
-        NetAgentRules = 11
+        NetAgentRules = 11,
+
+        #endregion
+
+        #region Without a sig range
+
+        /// <summary>
+        /// Контроль приложений: библиотеки
+        /// </summary>
+        [Category("AppControl")]
+        ApplicationControlLibraries = 13,
+
+        /// <summary>
+        /// Контроль приложений: службы
+        /// </summary>
+        [Category("AppControl")]
+        ApplicationControlServices = 14,
+
+        /// <summary>
+        /// Контроль конфигурации оборудования
+        /// </summary>
+        [Category("SystemActivity")]
+        HardwareConfigurationControl = 15
 
         #endregion
     }

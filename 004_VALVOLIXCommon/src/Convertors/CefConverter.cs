@@ -143,10 +143,10 @@ namespace VALVOLIX.Common.Convertors
 			try
 			{
 				var sig = Int32.Parse(message.Alert.SigId);
-				var monitoringMethod = MonitoringMethod.None;
+				var monitoringMethod = MonitoringMethod.Unknown;
 
 				// The first method whose range contains sig wins. If none matches, the method
-				// stays None and the default branch is used.
+				// stays Unknown and the default branch is used.
 				foreach (MonitoringMethod tempMethod in Enum.GetValues(typeof(MonitoringMethod)))
 				{
 					if (tempMethod.GetMinSig() <= sig &&
@@ -159,17 +159,17 @@ namespace VALVOLIX.Common.Convertors
 
 				switch (monitoringMethod)
 				{
-					case MonitoringMethod.ApplicationControlProcesses:
+					case MonitoringMethod.ProcessControl:
 					case MonitoringMethod.ApplicationControlLibraries:
 					case MonitoringMethod.ApplicationControlServices:
-					case MonitoringMethod.IntegrityControlFilesDrivers:
-					case MonitoringMethod.IntegrityControlRegistry:
-					case MonitoringMethod.SystemLogControlEventLog:
+					case MonitoringMethod.FileControl:
+					case MonitoringMethod.RegeditControl:
+					case MonitoringMethod.LocalAgentRules:
 					case MonitoringMethod.HardwareConfigurationControl:
 						log.Debug(String.Format("parsing-event:{0}-{1}", lastSize, message.Log.Log));
 						return EventLogConverter.Create(monitoringMethod, message.Log.Log, "deviceFacility={1} cat={0}", lastSize);
 
-					case MonitoringMethod.SoftwareConfigurationControl:
+					case MonitoringMethod.InstallAppControl:
 						const string str0 = "deviceFacility=newsoft cat=InstallAppControl";
 						log.Debug(String.Format("parsing-inst:{0}-{1}", lastSize, message.Log.Log));
 						// The prefix bytes are subtracted so the prefix plus the converter output
@@ -181,17 +181,17 @@ namespace VALVOLIX.Common.Convertors
 						log.Debug(String.Format("parsing-command:{0}-{1}", lastSize, message.Log.Log));
 						return str1 + GetMsgParameter(message.Log.Log, lastSize - Encoding.UTF8.GetByteCount(str1));
 
-					case MonitoringMethod.ApplicationControlLogs:
+					case MonitoringMethod.AppControl:
 						const string str2 = "deviceFacility=applog cat=AppControl";
 						log.Debug(String.Format("parsing-app:{0}-{1}", lastSize, message.Log.Log));
 						return str2 + GetMsgParameter(message.Log.Log, lastSize - Encoding.UTF8.GetByteCount(str2));
 
-					case MonitoringMethod.NetAgentLogs:
+					case MonitoringMethod.NetAgentRules:
 						var str3 = String.Format("deviceFacility=snort cat=NetAgentRules{0}", GetSrcDstFromHostLog(message.Log.Log));
 						log.Debug(String.Format("parsing-net:{0}-{1}", lastSize, message.Log.Log));
 						return str3 + NetConverter.Create(message.Log.Log, lastSize - Encoding.UTF8.GetByteCount(str3));
 
-					case MonitoringMethod.IntegrityControlHashes:
+					case MonitoringMethod.FileHashControl:
 						log.Debug(String.Format("parsing-hash:{0}", message.Log.Log));
 						var str4 = message.Log.Log
 									.Replace("file created: ", "filePath=")
@@ -228,8 +228,8 @@ namespace VALVOLIX.Common.Convertors
 			// the caller of ConvertCefMessage.
 			var sig = Int32.Parse(message.Alert.SigId);
 
-			if (sig < MonitoringMethod.NetAgentLogs.GetMinSig() ||
-				sig > MonitoringMethod.NetAgentLogs.GetMaxSig())
+			if (sig < MonitoringMethod.NetAgentRules.GetMinSig() ||
+				sig > MonitoringMethod.NetAgentRules.GetMaxSig())
 			{
 				return message.Alert.SigId;
 			}

@@ -58,10 +58,10 @@ namespace VALVOLIX.Common.Validators
         @"tracert -d %IP%"
       };
 
-      // Templates are regex text. %IP% and %DNS% are replaced, then the whole is wrapped in ^...$,
-      // so '.' and '|' in a template keep their regex meaning.
+      // Template text is matched literally: it is escaped, then %IP% and %DNS% are replaced by
+      // their patterns and the whole is wrapped in ^...$.
       regexCommands = regexTemplates.Select(x =>
-        new Regex("^" + x.Replace("%IP%", IpPattern).Replace("%DNS%", DnsPattern) + "$",
+        new Regex("^" + Regex.Escape(x).Replace("%IP%", IpPattern).Replace("%DNS%", DnsPattern) + "$",
           RegexOptions.Compiled | RegexOptions.IgnoreCase)).ToList();
 
       commands = singleCommands.Select(x => x.ToLower()).ToList();

@@ -6,7 +6,7 @@ namespace VALVOLIX.Agent.Communications.Implementations
     using System.Linq;
     using System.ServiceModel;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using VALVOLIX.Agent.Communications.Interfaces;
     using VALVOLIX.Agent.Helpers;

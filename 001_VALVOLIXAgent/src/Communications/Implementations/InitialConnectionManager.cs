@@ -1,7 +1,7 @@
 namespace VALVOLIX.Agent.Communications.Implementations
 {
     using System;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using VALVOLIX.Agent.Helpers;
     using VALVOLIX.Agent.Properties;

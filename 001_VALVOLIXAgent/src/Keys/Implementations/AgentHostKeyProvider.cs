@@ -2,7 +2,7 @@ namespace VALVOLIX.Agent.Keys.Implementations
 {
     using System;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using VALVOLIX.Common.Keys;
 

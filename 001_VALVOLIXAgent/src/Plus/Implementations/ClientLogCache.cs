@@ -8,7 +8,7 @@ namespace VALVOLIX.Agent.Plus.Implementations
     using VALVOLIX.Common.Threads.Implementations;
     using VALVOLIX.Contracts.Agent;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
     using VALVOLIX.Agent.Settings;
 
     using NLog;

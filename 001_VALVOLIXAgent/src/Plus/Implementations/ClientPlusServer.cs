@@ -6,7 +6,7 @@ namespace VALVOLIX.Agent.Plus.Implementations
     using VALVOLIX.Common.UnityUtils;
     using VALVOLIX.Contracts.Agent;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
     using VALVOLIX.Agent.Settings;
 
     using NLog;

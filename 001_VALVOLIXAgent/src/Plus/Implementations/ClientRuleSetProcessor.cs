@@ -20,7 +20,7 @@ namespace VALVOLIX.Agent.Plus.Implementations
 
     using NLog;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using Thrift.Server;
     using Thrift.Transport;

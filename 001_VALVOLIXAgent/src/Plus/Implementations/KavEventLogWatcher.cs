@@ -10,7 +10,7 @@ namespace VALVOLIX.Agent.Plus.Implementations
     using VALVOLIX.Agent.Settings;
     using VALVOLIX.Agent.Watcher;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using NLog;
 

@@ -10,7 +10,7 @@ namespace VALVOLIX.Agent.Plus.Implementations
 
     using VALVOLIX.Common.UnityUtils;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using NLog;
 

@@ -11,7 +11,7 @@ namespace VALVOLIX.Agent.Plus.Server
 
     using NLog;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using Thrift.Server;
 

@@ -6,7 +6,7 @@ using VALVOLIX.Contracts.Agent;
 using VALVOLIX.Contracts.Agent.AuditPolicy;
 using VALVOLIX.Contracts.Enums;
 using Helpers.Utils.Registry;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 
 namespace VALVOLIX.Agent.Settings.Implementations

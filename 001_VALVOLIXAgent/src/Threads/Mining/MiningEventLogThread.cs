@@ -13,7 +13,7 @@ namespace VALVOLIX.Agent.Threads.Mining
     using VALVOLIX.Contracts.Agent;
     using VALVOLIX.Contracts.DataContracts;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using NLog;
 

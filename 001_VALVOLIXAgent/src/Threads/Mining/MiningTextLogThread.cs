@@ -8,7 +8,7 @@ using VALVOLIX.Analyzer.Rules;
 using VALVOLIX.Agent.Caches;
 using VALVOLIX.Common.Threads.Implementations;
 using VALVOLIX.Contracts.DataContracts;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 
 namespace VALVOLIX.Agent.Threads.Mining

@@ -11,7 +11,7 @@ namespace VALVOLIX.Agent.Threads.Mining
     using VALVOLIX.Common.Threads.Implementations;
     using VALVOLIX.Contracts.Agent;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using NLog;
     using System.Linq;

@@ -9,7 +9,7 @@ using VALVOLIX.Analyzer.Statistics;
 using VALVOLIX.Common.Extensions;
 using VALVOLIX.Common.Threads.Implementations;
 using VALVOLIX.Contracts.DataContracts;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using VALVOLIX.Analyzer.Rules;
 using VALVOLIX.Common.Abstract.Validators;

@@ -12,7 +12,7 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
     using VALVOLIX.Common.Threads.Implementations;
     using VALVOLIX.Contracts.DataContracts;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using NLog;
 

@@ -11,7 +11,7 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
     using VALVOLIX.L10n.Properties;
     using VALVOLIX.Contracts.DataContracts;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using NLog;
 

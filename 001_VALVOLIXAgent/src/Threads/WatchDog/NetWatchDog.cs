@@ -10,7 +10,7 @@ using VALVOLIX.Common.ServiceControllers.Implementations;
 using VALVOLIX.Common.Threads.Implementations;
 using VALVOLIX.Contracts.DataContracts;
 using VALVOLIX.L10n.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using Helpers.Utils.Network;
 

@@ -4,7 +4,7 @@ using VALVOLIX.Analyzer.DataContracts;
 using VALVOLIX.Analyzer.Rules;
 using VALVOLIX.Analyzer.Statistics;
 using VALVOLIX.Helpers;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 
 namespace VALVOLIX.Analyzer.Processors.Implementations

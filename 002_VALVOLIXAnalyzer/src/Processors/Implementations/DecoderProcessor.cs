@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using VALVOLIX.Analyzer.Rules;
 using VALVOLIX.Analyzer.DataContracts;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 
 namespace VALVOLIX.Analyzer.Processors.Implementations

@@ -10,7 +10,7 @@ using VALVOLIX.Contracts.DataContracts.Licensing;
 using Ionic.Zlib;
 using VALVOLIX.L10n.Properties;
 using Ionic.Zip;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using Helpers.Utils.IO;
 

@@ -6,7 +6,7 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
 	using VALVOLIX.Analyzer.DataContracts;
 	using VALVOLIX.Analyzer.Statistics;
 	using System.Linq;
-	using Microsoft.Practices.Unity;
+	using Unity;
 
 	public class RuleProcessor : IRuleProcessor
 	{

@@ -15,7 +15,7 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
 	using Contracts.DataContracts;
 	using Helpers.Utils.IO;
 
-	using Microsoft.Practices.Unity;
+	using Unity;
 
 	using NLog;
 

@@ -3,7 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using VALVOLIX.Common.Keys;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace VALVOLIX.Common.ChannelEncoders.Implementations
 {

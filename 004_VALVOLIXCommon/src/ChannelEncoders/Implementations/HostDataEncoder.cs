@@ -21,12 +21,12 @@ namespace VALVOLIX.Common.ChannelEncoders.Implementations
 
         public HostData DecodeHostData(byte[] data)
         {
-            return DoDecode(hostDataSerializer, HostMessageTypes.Request, data) as HostData;
+            return DoDecode(hostDataSerializer, HostMessageTypes.State, data) as HostData;
         }
 
         public string DecodeTextRequest(byte[] data)
         {
-            if (data[0] != (byte)HostMessageTypes.TextMessage)
+            if (data[0] != (byte)HostMessageTypes.Rules)
             {
                 return null;
             }
@@ -42,14 +42,14 @@ namespace VALVOLIX.Common.ChannelEncoders.Implementations
 
         public byte[] EncodeHostData(HostData hostData)
         {
-            return DoEncode(hostDataSerializer, HostMessageTypes.Request, hostData);
+            return DoEncode(hostDataSerializer, HostMessageTypes.State, hostData);
         }
 
         public byte[] EncodeTextRequest(string textRequest)
         {
             var encodedData = EncodingConstants.DataEncoding.GetBytes(textRequest);
             var result = new byte[1 + encodedData.Length];
-            result[0] = (byte)HostMessageTypes.TextMessage;
+            result[0] = (byte)HostMessageTypes.Rules;
             encodedData.CopyTo(result, 1);
             return result;
         }
