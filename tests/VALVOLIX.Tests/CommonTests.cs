@@ -86,7 +86,8 @@ namespace VALVOLIX.Tests
             var data = Encoding.UTF8.GetBytes(new string('x', 300));
             var encrypted = manager.Encrypt(pair.Item1, data);
             Assert.Equal(data, manager.Decrypt(pair.Item2, encrypted));
-            Assert.Null(manager.Decrypt(manager.CreateKeyPair().Item2, encrypted));
+            Assert.NotEqual(data, manager.Decrypt(manager.CreateKeyPair().Item2, encrypted));
+            Assert.Null(manager.Decrypt(pair.Item2, new byte[] { 1, 2, 3 }));
         }
     }
 

@@ -204,7 +204,7 @@ namespace VALVOLIX.Analyzer.DataContracts
 
         private void AddNullable(StringBuilder sb, string name, DecoderTypes value)
         {
-            if (value == DecoderTypes.None)
+            if (value == DecoderTypes.UnKnown)
             {
                 return;
             }

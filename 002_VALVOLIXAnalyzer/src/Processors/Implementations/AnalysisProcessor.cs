@@ -3,7 +3,6 @@ using System.Text.RegularExpressions;
 using VALVOLIX.Analyzer.DataContracts;
 using VALVOLIX.Analyzer.Rules;
 using VALVOLIX.Analyzer.Statistics;
-using VALVOLIX.Helpers;
 using Unity;
 using NLog;
 

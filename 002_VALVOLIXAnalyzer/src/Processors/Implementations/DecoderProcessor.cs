@@ -202,7 +202,7 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
             {
                 // A decoder without children succeeds here when HasParent is set. Otherwise it
                 // runs through the child steps itself to parse fields.
-                return decoder.HasParent || DoChildPreMatch(parentPreMatch, parentPreMatch, decoder, lf);
+                return decoder.HasParent || DoChildPreMatch(parentPreMatch, parentRegexMatch, decoder, lf);
             }
 
             // Enabled children are tried in order, and the first that succeeds ends the search.

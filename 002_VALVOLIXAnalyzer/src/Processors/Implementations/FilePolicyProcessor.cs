@@ -102,41 +102,41 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
 
             switch (policyType)
             {
-                case AuditPolicyItemType.FullControl:
+                case AuditPolicyItemType.FullAccess:
                     type = FileSystemRights.FullControl;
                     break;
-                case AuditPolicyItemType.Traversal:
+                case AuditPolicyItemType.TraverseAndExecution:
                     // ExecuteFile has the same bit as Traverse.
                     type = FileSystemRights.ExecuteFile;
                     break;
-                case AuditPolicyItemType.ListDirectory:
+                case AuditPolicyItemType.ListDir:
                     // ReadData has the same bit as ListDirectory.
                     type = FileSystemRights.ReadData;
                     break;
                 case AuditPolicyItemType.ReadAttributes:
                     type = FileSystemRights.ReadAttributes;
                     break;
-                case AuditPolicyItemType.ReadExtended:
+                case AuditPolicyItemType.ReadExtraAttributes:
                     type = FileSystemRights.ReadExtendedAttributes;
                     break;
-                case AuditPolicyItemType.Write:
+                case AuditPolicyItemType.CreateWriteFiles:
                     // WriteData has the same bit as CreateFiles.
                     type = FileSystemRights.WriteData;
                     break;
-                case AuditPolicyItemType.Create:
+                case AuditPolicyItemType.CreateDirsRewriteFiles:
                     // AppendData has the same bit as CreateDirectories.
                     type = FileSystemRights.AppendData;
                     break;
                 case AuditPolicyItemType.WriteAttributes:
                     type = FileSystemRights.WriteAttributes;
                     break;
-                case AuditPolicyItemType.WriteExtended:
+                case AuditPolicyItemType.WriteExtraAttributes:
                     type = FileSystemRights.WriteExtendedAttributes;
                     break;
                 case AuditPolicyItemType.Delete:
                     type = FileSystemRights.Delete;
                     break;
-                case AuditPolicyItemType.DeleteSubtree:
+                case AuditPolicyItemType.DeleteDirsAndFiles:
                     type = FileSystemRights.DeleteSubdirectoriesAndFiles;
                     break;
                 case AuditPolicyItemType.ReadPermissions:

@@ -220,16 +220,16 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
 
                     if (categorySetting.IsEnabled)
                     {
-                        if (current.AuditingInformation.HasFlag(AuditPolicyInformationType.AuditSuccess) !=
+                        if (current.AuditingInformation.HasFlag(AuditPolicyInformationType.Success) !=
                             auditPolicy.Succeed ||
-                            current.AuditingInformation.HasFlag(AuditPolicyInformationType.AuditFailure) !=
+                            current.AuditingInformation.HasFlag(AuditPolicyInformationType.Failure) !=
                             auditPolicy.Denied)
                         {
                             return true;
                         }
                     }
-                    else if (current.AuditingInformation.HasFlag(AuditPolicyInformationType.AuditSuccess) ||
-                             current.AuditingInformation.HasFlag(AuditPolicyInformationType.AuditFailure))
+                    else if (current.AuditingInformation.HasFlag(AuditPolicyInformationType.Success) ||
+                             current.AuditingInformation.HasFlag(AuditPolicyInformationType.Failure))
                     {
                         return true;
                     }
@@ -312,21 +312,21 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
         }
 
         /// <summary>
-        /// Each mode must show its own flag combination. KeyAndSubkeys needs ContainerInherit with
-        /// InheritOnly; Subkeys needs both inherit flags together.
+        /// Each mode must show its own flag combination. OnlySubdirectories needs ContainerInherit with
+        /// InheritOnly; IncludeSubdirectories needs both inherit flags together.
         /// </summary>
         private bool IsRegistryApplianceModeChanged(RegistryAuditApplianceMode mode, RegistryAuditRule allRegistryAuditRule)
         {
-            return mode == RegistryAuditApplianceMode.KeyAndSubkeys &&
+            return mode == RegistryAuditApplianceMode.OnlySubdirectories &&
                    (!allRegistryAuditRule.InheritanceFlags.HasFlag(InheritanceFlags.ContainerInherit) ||
                     !allRegistryAuditRule.PropagationFlags.HasFlag(PropagationFlags.InheritOnly)) ||
 
-                   mode == RegistryAuditApplianceMode.Key &&
+                   mode == RegistryAuditApplianceMode.OnlyThisDirectory &&
                    (!allRegistryAuditRule.InheritanceFlags.HasFlag(InheritanceFlags.ObjectInherit) ||
                     !allRegistryAuditRule.PropagationFlags.HasFlag(PropagationFlags.None))
                    ||
 
-                   mode == RegistryAuditApplianceMode.Subkeys &&
+                   mode == RegistryAuditApplianceMode.IncludeSubdirectories &&
                    (!allRegistryAuditRule.InheritanceFlags.HasFlag(InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit) ||
                     !allRegistryAuditRule.PropagationFlags.HasFlag(PropagationFlags.None));
         }

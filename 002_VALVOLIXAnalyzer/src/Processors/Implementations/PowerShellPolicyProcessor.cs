@@ -53,7 +53,7 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
             {
                // First throws when the policy lacks this item. The outer catch then logs and
                // stops, and branches already written stay in place.
-               var succeed = newPolicy.Items.First(x => x.Type == AuditPolicyItemType.POLICY_POWER_SHELL_MODULES).Succeed;
+               var succeed = newPolicy.Items.First(x => x.Type == AuditPolicyItemType.PowershellModulesLog).Succeed;
                // An int argument is stored as a DWORD: 1 enables, 0 disables.
                moduleLoggingKey.SetValue("EnableModuleLogging", succeed ? 1 : 0);
                moduleLoggingKey = this.OpenSubKey(moduleLoggingKey, "ModuleNames");
@@ -63,7 +63,7 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
             var scriptBlockLogging = this.OpenSubKey(powershellRegKey, "ScriptBlockLogging");
             if (scriptBlockLogging != null)
             {
-               var succeed = newPolicy.Items.First(x => x.Type == AuditPolicyItemType.POLICY_POWER_SHELL_SCRIPTING).Succeed;
+               var succeed = newPolicy.Items.First(x => x.Type == AuditPolicyItemType.RegisterPowershellScenario).Succeed;
                scriptBlockLogging.SetValue("EnableScriptBlockLogging", succeed ? 1 : 0);
                // Script block logging and invocation logging always follow the same switch.
                scriptBlockLogging.SetValue("EnableScriptBlockInvocationLogging", succeed ? 1 : 0);
@@ -71,7 +71,7 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
             var transcriptionLogging = this.OpenSubKey(powershellRegKey, "Transcription");
             if (transcriptionLogging != null)
             {
-               var succeed = newPolicy.Items.First(x => x.Type == AuditPolicyItemType.POLICY_POWER_SHELL_LOGGING).Succeed;
+               var succeed = newPolicy.Items.First(x => x.Type == AuditPolicyItemType.PowershellTranscription).Succeed;
                transcriptionLogging.SetValue("EnableTranscripting", succeed ? 1 : 0);
                transcriptionLogging.SetValue("EnableInvocationHeader", succeed ? 1 : 0);
                transcriptionLogging.SetValue("OutputDirectory", string.Empty);

@@ -78,10 +78,13 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
 				// Example: after the date, "host1 sshd[12]: Accepted" gives HostName "host1",
 				// ProgramName "sshd[12]" and Log "Accepted".
 				msg = msg.Substring(match.Index + match.Length).Trim();
+				// A date without a host, a program and a message after it is no syslog header.
 				int end = msg.IndexOf(' ');
+				if (end < 0) return false;
 				lf.HostName = msg.Substring(0, end).TrimEnd(':');
 				msg = msg.Substring(end).Trim();
 				end = msg.IndexOf(' ');
+				if (end < 0) return false;
 				lf.ProgramName = msg.Substring(0, end).TrimEnd(':');
 				lf.Log = msg.Substring(end).Trim();
 				return true;
@@ -104,7 +107,7 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
 		{
 			var logEvent = new EventInfo { FullLog = logItem.Value };
 
-			if (logItem.LogType == LogTypes.Windows)
+			if (logItem.LogType == LogCacheType.EventLog)
 			{
 				logEvent.Log = logEvent.FullLog;
 				return logEvent;

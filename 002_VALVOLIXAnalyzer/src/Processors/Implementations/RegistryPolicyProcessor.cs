@@ -43,7 +43,7 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
                // Exception paths have their Everyone audit rules purged after the rule is set.
                // RemoveRule reads only ControledPath, so the mode and items passed here have no
                // effect.
-               this.RemoveRule(new RegistryAudit { ControledPath = exceptionPath, ApplianceMode = RegistryAuditApplianceMode.OnlyCurrentKey, Items = registryAudit.Items }, everyone);
+               this.RemoveRule(new RegistryAudit { ControledPath = exceptionPath, ApplianceMode = RegistryAuditApplianceMode.OnlyThisDirectory, Items = registryAudit.Items }, everyone);
             }
          }
          catch(Exception e)
@@ -54,12 +54,12 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
 
       private Tuple<InheritanceFlags, PropagationFlags> GetFlags(RegistryAuditApplianceMode mode)
       {
-         // OnlySubkeys is inherited by subkeys but not applied to the key itself.
-         if (mode == RegistryAuditApplianceMode.OnlySubkeys)
+         // OnlySubdirectories is inherited by subkeys but not applied to the key itself.
+         if (mode == RegistryAuditApplianceMode.OnlySubdirectories)
          {
             return new Tuple<InheritanceFlags, PropagationFlags>(InheritanceFlags.ContainerInherit, PropagationFlags.InheritOnly);
          }
-         if (mode == RegistryAuditApplianceMode.OnlyCurrentKey)
+         if (mode == RegistryAuditApplianceMode.OnlyThisDirectory)
          {
             return new Tuple<InheritanceFlags, PropagationFlags>(InheritanceFlags.ObjectInherit, PropagationFlags.None);
          }
@@ -151,25 +151,25 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
       {
          switch (policyType)
          {
-            case AuditPolicyItemType.POLICY_REG_MANAGE_KEY_FLAGS:
+            case AuditPolicyItemType.FullRegistryAccess:
                return RegistryRights.FullControl;
-            case AuditPolicyItemType.POLICY_REG_READ:
+            case AuditPolicyItemType.ReadRegistryValue:
                return RegistryRights.QueryValues;
-            case AuditPolicyItemType.POLICY_REG_CHANGE:
+            case AuditPolicyItemType.WriteRegistryValue:
                return RegistryRights.SetValue;
-            case AuditPolicyItemType.POLICY_REG_CREATE_SUB_KEY:
+            case AuditPolicyItemType.CreateRegistryHive:
                return RegistryRights.CreateSubKey;
-            case AuditPolicyItemType.POLICY_REG_ENUMERATE_SUB_KEYS:
+            case AuditPolicyItemType.ReadRegistryHives:
                return RegistryRights.EnumerateSubKeys;
-            case AuditPolicyItemType.POLICY_REG_NOTIFY:
+            case AuditPolicyItemType.NotifyRegistry:
                return RegistryRights.Notify;
-            case AuditPolicyItemType.POLICY_REG_CREATE_LINK:
+            case AuditPolicyItemType.CreateRegistryLink:
                return RegistryRights.CreateLink;
-            case AuditPolicyItemType.POLICY_REG_DELETE:
+            case AuditPolicyItemType.DeleteRegistryElement:
                return RegistryRights.Delete;
-            case AuditPolicyItemType.POLICY_REG_MANAGE_PERMISSIONS:
+            case AuditPolicyItemType.WriteRegistryDac:
                return RegistryRights.ChangePermissions;
-            case AuditPolicyItemType.POLICY_REG_OWNER:
+            case AuditPolicyItemType.ChangeRegistryElementOwner:
                return RegistryRights.TakeOwnership;
             // Unlisted types fall back to ReadPermissions.
             default:

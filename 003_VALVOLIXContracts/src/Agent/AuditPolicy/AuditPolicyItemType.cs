@@ -99,6 +99,16 @@ namespace VALVOLIX.Contracts.Agent.AuditPolicy
         OtherObjectsAccess = 42,
 
         /// <summary>
+        /// Removable storage and central access policy staging: always enabled for success by the
+        /// agent's special policy, in no group.
+        /// </summary>
+        [Category("{0CCE9245-69AE-11D9-BED3-505054503030}")]
+        Removable = 43,
+
+        [Category("{0CCE9246-69AE-11D9-BED3-505054503030}")]
+        Central = 44,
+
+        /// <summary>
         /// System is group 6, so its items start at 51.
         /// </summary>
         [AuditPolicyItemGroup(AuditPolicyItemGroupType.System)]

@@ -25,7 +25,7 @@ namespace VALVOLIX.Common.Keys.Implementations
         }
 
         /// <summary>
-        /// Null when the key or the data does not fit.
+        /// Null when the key or the data does not fit: the data must be whole blocks of the key's size.
         /// </summary>
         public byte[] Decrypt(string privateKey, byte[] data)
         {
@@ -34,6 +34,7 @@ namespace VALVOLIX.Common.Keys.Implementations
                 using (var rsa = new RSACryptoServiceProvider())
                 {
                     rsa.FromXmlString(privateKey);
+                    if (data.Length == 0 || data.Length % (rsa.KeySize / 8) != 0) return null;
                     return Transform(data, rsa.KeySize / 8, block => rsa.Decrypt(block, false));
                 }
             }

@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Win32;
 using NLog;
 using VALVOLIX.L10n.Properties;
-using Microsoft.Practices.ObjectBuilder2;
 
 
 namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
@@ -75,8 +74,8 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
         private List<string> Compare(List<string> newAppList, List<string> oldAppList)
         {
             var diff = new List<string>();
-            newAppList.Where(item => !oldAppList.Contains(item)).ForEach(x=> diff.Add(string.Format("install {0}",x )));
-            oldAppList.Where(item => !newAppList.Contains(item)).ForEach(x => diff.Add(string.Format("uninstall {0}", x)));
+            newAppList.Where(item => !oldAppList.Contains(item)).ToList().ForEach(x=> diff.Add(string.Format("install {0}",x )));
+            oldAppList.Where(item => !newAppList.Contains(item)).ToList().ForEach(x => diff.Add(string.Format("uninstall {0}", x)));
             return diff;
         }
 

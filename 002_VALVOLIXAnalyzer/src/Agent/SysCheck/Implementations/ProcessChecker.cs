@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Management;
 using System.Text;
-using Microsoft.Practices.ObjectBuilder2;
 
 namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
 {

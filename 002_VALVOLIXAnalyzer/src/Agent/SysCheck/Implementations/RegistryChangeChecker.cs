@@ -4,7 +4,7 @@ using System.Linq;
 using Microsoft.Win32;
 using NLog;
 using VALVOLIX.L10n.Properties;
-using VALVOLIX.Helpers.Utils.Registry;
+using Helpers.Utils.Registry;
 
 namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
 {
@@ -124,14 +124,14 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
             var sKeys = key.GetSubKeyNames();
             foreach (string item in sKeys)
             {
-                using (RegistryKey subkey = root.OpenSubKey(item))
+                using (RegistryKey subkey = key.OpenSubKey(item))
                 {
                     if (subkey == null)
                     {
                         continue;
                     }
                     bool res = Read(subkey, ref dict);
-                    if (res)
+                    if (!res)
                         return false;
                 }
             }

@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Ionic.Zip;
+using Microsoft.Win32;
+using Unity;
+using Unity.Lifetime;
+using VALVOLIX.Analyzer.Abstract.Cache;
+using VALVOLIX.Analyzer.Agent.Parser.Implementations;
+using VALVOLIX.Analyzer.Agent.SysCheck.Implementations;
+using VALVOLIX.Analyzer.Cache;
+using VALVOLIX.Analyzer.Constants;
+using VALVOLIX.Analyzer.DataContracts;
+using VALVOLIX.Analyzer.Parsers;
+using VALVOLIX.Analyzer.Parsers.Implementations;
+using VALVOLIX.Analyzer.Processors;
+using VALVOLIX.Analyzer.Processors.Implementations;
+using VALVOLIX.Analyzer.Rules;
+using VALVOLIX.Analyzer.Rules.Implementations;
+using VALVOLIX.Analyzer.Statistics;
+using VALVOLIX.Common.Abstract.Parsers;
+using VALVOLIX.Contracts.Agent;
+using VALVOLIX.Contracts.DataContracts;
+using Xunit;
+
+namespace VALVOLIX.Tests
+{
+    /// <summary>
+    /// Records the fired rules by sig.
+    /// </summary>
+    public class RecordingStatistics : IStatisticsAggregator
+    {
+        public readonly List<Tuple<int, string>> Fired = new List<Tuple<int, string>>();
+
+        public void AlertsSent(IEnumerable<AlertData> alerts) { }
+        public Tuple<IEnumerable<AlertData>, IEnumerable<LogItem>> GetAlerts() => null;
+        public void LocalRuleFired(RuleInfo rule, string log) => Fired.Add(Tuple.Create(rule.SigID, log));
+        public void NetRuleFired(RuleInfo rule, string log) => Fired.Add(Tuple.Create(rule.SigID, log));
+        public void PrintStatistics() { }
+        public void RegisterCallback(Action immediateAlarmCallback) { }
+        public void Reset() { }
+        public void SysRuleFired(RuleInfo rule, string log) => Fired.Add(Tuple.Create(rule.SigID, log));
+    }
+
+    public static class ShippedPack
+    {
+        public static string Folder
+        {
+            get
+            {
+                var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+                while (!Directory.Exists(Path.Combine(dir.FullName, "001_VALVOLIXAgent"))) dir = dir.Parent;
+                return Path.Combine(dir.FullName, "001_VALVOLIXAgent", "RulePack", "Version_1");
+            }
+        }
+
+        public static byte[] Zip(string folder)
+        {
+            using (var zip = new ZipFile())
+            using (var stream = new MemoryStream())
+            {
+                zip.AddDirectory(folder);
+                zip.Save(stream);
+                return stream.ToArray();
+            }
+        }
+    }
+
+    public class AnalyzerTests
+    {
+        private readonly IUnityContainer container = new UnityContainer();
+        private readonly RecordingStatistics statistics = new RecordingStatistics();
+
+        public AnalyzerTests()
+        {
+            container.RegisterInstance<IStatisticsAggregator>(statistics);
+            container.RegisterType<IRuleSetItemsCache, AgentRuleSetItemsCache>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IRuleSetProcessor, RuleSetProcessor>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IAgentConfigParser, AgentConfigParser>();
+            container.RegisterType<IAlertCategoryParser, AlertCategoryParser>();
+            container.RegisterType<IDecoderParser, DecoderParser>();
+            container.RegisterType<INetRulesParser, NetRulesParser>();
+            container.RegisterType<IRuleParser, RuleParser>();
+            container.RegisterType<IRuleProcessor, RuleProcessor>();
+            container.RegisterType<IRuleSetProcessorFacade, RuleSetProcessorFacade>();
+            container.RegisterType<IDecoderProcessor, DecoderProcessor>();
+            container.RegisterType<IAnalysisProcessor, AnalysisProcessor>();
+            container.RegisterType<IRulePackParser, RulePackParser>();
+            container.RegisterType<IRulePackProcessor, RulePackProcessor>();
+            container.Resolve<IRuleSetProcessorFacade>().LoadRuleSet(ShippedPack.Folder);
+        }
+
+        private IAnalysisProcessor Analysis => container.Resolve<IAnalysisProcessor>();
+
+        [Fact]
+        public void ShippedPackLoadsAllItsParts()
+        {
+            var processor = container.Resolve<IRuleSetProcessor>();
+            var id = AgentConstants.OrganizationId;
+            Assert.Equal(new[] { "windows", "sshd" }, processor.GetWindowsDecoders(id).Select(x => x.Name));
+            Assert.Equal(new[] { 100, 200 }, processor.GetRules(id).Select(x => x.SigID));
+            Assert.Equal(300, processor.GetFileRules(id).Single().SigID);
+            Assert.Equal(400, processor.GetProcessRules(id).Single().SigID);
+            Assert.Equal(2000001, processor.GetNetRules(id).Single().Sid);
+            Assert.Equal("authentication_failed", processor.GetCategories(id).Single().Tag);
+            Assert.Equal("Security", processor.GetEventLogSettings().Logs.Single());
+        }
+
+        [Fact]
+        public void TextLineFiresItsRuleOnceAndOtherLinesNothing()
+        {
+            Analysis.Process(new LogCacheItem("Dec 14 10:00:00 host1 sshd[12]: Failed password for bob", LogCacheType.Other));
+            Analysis.Process(new LogCacheItem("Dec 14 10:00:01 host1 sshd[12]: Accepted password for bob", LogCacheType.Other));
+            Analysis.Process(new LogCacheItem("Dec 14 10:00:02 host1 cron[3]: Failed password", LogCacheType.Other));
+            Analysis.Process(new LogCacheItem("error at Dec 14 10:00:03", LogCacheType.Other));
+            Assert.Equal(200, statistics.Fired.Single().Item1);
+        }
+
+        [Fact]
+        public void EventXmlFiresItsRule()
+        {
+            Analysis.Process(new LogCacheItem(EventLogTests.FailedLogon, LogCacheType.EventLog));
+            Analysis.Process(new LogCacheItem(EventLogTests.FailedLogon.Replace("4625", "4624"), LogCacheType.EventLog));
+            Assert.Equal(100, statistics.Fired.Single().Item1);
+        }
+
+        [Fact]
+        public void FileAndProcessEventsFireTheirNativeRules()
+        {
+            Analysis.ProcessFileEvent(new SpecialEventInfo { Log = "Created - /tmp/a.txt", Date = DateTime.Now });
+            Analysis.ProcessProcessEvent(new SpecialEventInfo { Log = "sleep - sleep 5 ", Date = DateTime.Now });
+            Assert.Equal(new[] { 300, 400 }, statistics.Fired.Select(x => x.Item1));
+        }
+
+        [Fact]
+        public void RulePackZipIsUnpackedIntoANewFolderAndLoaded_BrokenZipIsNot()
+        {
+            var packs = container.Resolve<IRulePackProcessor>();
+            var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            try
+            {
+                Assert.True(packs.UnpackToFolderAndLoad(AgentConstants.OrganizationId, folder, ShippedPack.Zip(ShippedPack.Folder)));
+                Assert.True(File.Exists(Path.Combine(folder, "rules", "local_rules.xml")));
+                Assert.False(packs.UnpackToFolderAndLoad(AgentConstants.OrganizationId, folder, new byte[] { 1, 2, 3 }));
+            }
+            finally
+            {
+                if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            }
+        }
+    }
+
+    public class SystemCheckerTests
+    {
+        [Fact]
+        public void AnyLogParserReturnsOnlyNewMeaningfulLines()
+        {
+            var file = Path.GetTempFileName();
+            File.WriteAllLines(file, new[] { "one", "# comment", "", "two" });
+            var parser = new AnyLogParser();
+            Assert.Equal(new[] { "one", "two" }, parser.GetAllList(file, out var last));
+            File.AppendAllLines(file, new[] { "three", "#x" });
+            Assert.Equal(new[] { "three" }, parser.GetNextList(file, last, out last));
+            Assert.Equal(6, last);
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void FileCheckerReportsAFileCreatedInTheWatchedFolder()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            var changes = new List<string>();
+            var checker = new FileChecker();
+            checker.Init(new FileLogInfo { Path = folder, Add = true, Mask = "*.txt" }, x => { lock (changes) changes.Add(x); return 0; });
+            File.WriteAllText(Path.Combine(folder, "a.txt"), "x");
+            for (var i = 0; i < 50 && changes.Count == 0; i++) System.Threading.Thread.Sleep(100);
+            checker.Stop();
+            Directory.Delete(folder, true);
+            Assert.Contains("Created - " + Path.Combine(folder, "a.txt"), changes);
+        }
+
+        [Fact]
+        public void RegistryCheckersReportAChangedValueUnderAKeyWithASubkey()
+        {
+            var path = @"Software\ValvolixTests\" + Guid.NewGuid().ToString("N");
+            using (var key = Registry.CurrentUser.CreateSubKey(path))
+            using (var sub = key.CreateSubKey("sub"))
+            {
+                sub.SetValue("a", "1");
+                key.SetValue("top", "x");
+                var checker = new RegistryChecker();
+                Assert.True(checker.Init(@"HKEY_CURRENT_USER\" + path));
+                var changeChecker = new RegistryChangeChecker(@"HKCU\" + path + @"\", 1);
+                Assert.Empty(changeChecker.CheckChangeList());
+
+                sub.SetValue("a", "2");
+                key.SetValue("top", "y");
+                Assert.Single(checker.CheckChangeList());
+                Assert.Equal(new[]
+                {
+                    string.Format(L10n.Properties.Resources.RegistryKeyNewValue, sub.Name + @"\a", "2"),
+                    string.Format(L10n.Properties.Resources.RegistryKeyNewValue, key.Name + @"\top", "y")
+                }.OrderBy(x => x), changeChecker.CheckChangeList().OrderBy(x => x));
+                Assert.Empty(checker.CheckChangeList());
+            }
+            Registry.CurrentUser.DeleteSubKeyTree(path);
+        }
+
+        [Fact]
+        public void InstallAppCheckerReportsAnApplicationAddedUnderUninstall()
+        {
+            const string uninstall = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
+            Registry.LocalMachine.CreateSubKey(uninstall).Dispose();
+            var checker = new InstallAppChecker();
+            var name = "TestApp" + Guid.NewGuid().ToString("N");
+            using (var app = Registry.LocalMachine.CreateSubKey(uninstall + @"\" + name))
+            {
+                app.SetValue("DisplayName", name);
+                app.SetValue("Publisher", "Lab");
+                app.SetValue("DisplayVersion", "1.0");
+            }
+            Assert.Equal(new[] { $"install app:'{name}' vendor:'Lab' ver:1.0" }, checker.GetDifference());
+            Registry.LocalMachine.DeleteSubKeyTree(uninstall + @"\" + name);
+            Assert.Equal(new[] { $"uninstall app:'{name}' vendor:'Lab' ver:1.0" }, checker.GetDifference());
+        }
+    }
+}
