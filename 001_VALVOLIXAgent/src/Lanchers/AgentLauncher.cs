@@ -134,6 +134,9 @@ namespace VALVOLIX.Agent.Lanchers
                                    ServiceContainer.BuildUp(syslogThread),
                                    ServiceContainer.BuildUp(netWatchDog),
                                    ServiceContainer.BuildUp(new UpdateAuditPolicyThread()),
+                                   ServiceContainer.BuildUp(new RegistryCheckerThread()),
+                                   ServiceContainer.BuildUp(new RegistryChangeCheckerThread()),
+                                   ServiceContainer.BuildUp(new ViPNetInfoUpdaterThread()),
                                };
 
             // This creates one AnalysisThread per configured count. A count of 0 adds none, and a

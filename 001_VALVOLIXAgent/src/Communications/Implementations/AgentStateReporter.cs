@@ -155,7 +155,7 @@ namespace VALVOLIX.Agent.Communications.Implementations
             selfReport.Reset(now);
 
             // Если у нас активирован хост, и он не только что сменил хэш, то отправляем алерты и логи.
-            if (currentStatus == HostStatus.Normal && this.SettingsProvider.RuleSetVersion != "0")
+            if (currentStatus == HostStatus.Active && this.SettingsProvider.RuleSetVersion != "0")
             {
                 var alertsAndLogs = this.StatisticsAggregator.GetAlerts();
                 hostData.Alerts = alertsAndLogs.Item1.ToList();

@@ -89,7 +89,7 @@ namespace VALVOLIX.Agent.Communications.Implementations
             var finalData = new byte[guidBytes.Length + 1 + encryptedData.Length];
             guidBytes.CopyTo(finalData, 0);
             finalData[guidBytes.Length] =
-                (byte)Constants.MessageType.InititalConnectionRequest;
+                (byte)HostMessageTypes.Connection;
             encryptedData.CopyTo(finalData, guidBytes.Length + 1);
 
             return finalData;

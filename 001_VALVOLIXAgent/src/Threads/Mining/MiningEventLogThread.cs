@@ -111,7 +111,7 @@ namespace VALVOLIX.Agent.Threads.Mining
                 return;
             }
 
-            this.LogCache.Add(inputXml, LogCacheType.WinLogAddEvent);
+            this.LogCache.Add(inputXml, LogCacheType.EventLog);
         }
     }
 }

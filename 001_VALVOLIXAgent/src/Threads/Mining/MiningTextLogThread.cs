@@ -59,18 +59,18 @@ namespace VALVOLIX.Agent.Threads.Mining
             // Without init, a file that appears after startup is added at position 0 and read from
             // its beginning.
             ChangeList();
-            // GetNextList fills this through ref. It is stored only when records came back, so a
+            // GetNextList fills this through out. It is stored only when records came back, so a
             // file with no new entries keeps its old offset.
             int position = 0;
             foreach (FilePosition filePosition in listFilePosition)
             {
-                List<string> newRecords = AnyLogParser.GetNextList(filePosition.File,filePosition.Position,ref position);
+                List<string> newRecords = AnyLogParser.GetNextList(filePosition.File,filePosition.Position,out position);
                 if (newRecords.Count > 0)
                 {
                     filePosition.Position = position;
                     log.Info("Обнаружено {0} новых записей логов в файле {1}.", newRecords.Count, filePosition.File);
 
-                    LogCache.AddRange(newRecords, LogCacheType.MiningFileLog);
+                    LogCache.AddRange(newRecords, LogCacheType.Other);
                 }
             }
             return false;
@@ -102,7 +102,7 @@ namespace VALVOLIX.Agent.Threads.Mining
                     int position = 0;
                     if (init)
                     {
-                        AnyLogParser.GetAllList(file,ref position);
+                        AnyLogParser.GetAllList(file,out position);
                         listFilePosition.Add(new FilePosition(file, position));
                     }
                     else

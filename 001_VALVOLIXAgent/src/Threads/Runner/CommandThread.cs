@@ -69,7 +69,7 @@ namespace VALVOLIX.Agent.Threads.Runner
             // SigID is the Command base plus the command's position among valid commands, so the
             // first valid command gets base + 1. Skipping an invalid command shifts the IDs of the
             // ones after it.
-            var minSigId = MonitoringMethod.Command.GetMinSig();
+            var minSigId = MonitoringMethod.CommandControl.GetMinSig();
             var ruleInfo = new RuleInfo
                       {
                           Comment = item.Text, 

@@ -85,7 +85,7 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
             this.Period = TimeSpan.FromSeconds(settings.Period);
 
             var sig = 1;
-            var minSig = MonitoringMethod.FileChecker.GetMinSig();
+            var minSig = MonitoringMethod.FileControl.GetMinSig();
             foreach (var f in settings.Folders)
             {
                 var chr = new FileChecker();

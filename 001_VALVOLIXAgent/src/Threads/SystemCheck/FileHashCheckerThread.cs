@@ -134,7 +134,7 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
             this.Period = TimeSpan.FromSeconds(settings.Period);
 
             var sig = 1;
-            var minSig = MonitoringMethod.FileHashChecker.GetMinSig();
+            var minSig = MonitoringMethod.FileHashControl.GetMinSig();
             foreach (var f in settings.Folders)
             {
                 var paths = this.GetPath(f.Path);

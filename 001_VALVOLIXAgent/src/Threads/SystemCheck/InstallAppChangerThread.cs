@@ -44,7 +44,7 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
             this.log.Info("Мониторинг установленных приложений: появилась новая запись.");
             foreach (var s in res)
             {
-                var rule = new RuleInfo { Level = set.Level, SigID = MonitoringMethod.ApplicationInstallationControl.GetMinSig(), Comment = Resources.ApplicationInstallationControl };
+                var rule = new RuleInfo { Level = set.Level, SigID = MonitoringMethod.InstallAppControl.GetMinSig(), Comment = Resources.ApplicationInstallationControl };
                 this.StatisticsAggregator.SysRuleFired(rule, s);
             }
             

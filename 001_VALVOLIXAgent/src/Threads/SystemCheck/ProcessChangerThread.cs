@@ -48,7 +48,7 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
             var info = this.RuleSetProcessorFacade.GetProcessesChangerSettings();
             
             this.log.Info("Мониторинг процессов, появилось новых записей: {0}.", res.Count);
-            var minSig = MonitoringMethod.ProcessesChanger.GetMinSig();
+            var minSig = MonitoringMethod.ProcessControl.GetMinSig();
             var sb = new StringBuilder();
             res.ForEach(x => sb.AppendLine(x));
             var log = sb.ToString();

@@ -37,7 +37,7 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
 
         protected override bool DoWork()
         {
-            var minSig = MonitoringMethod.RegistryChecker.GetMinSig();
+            var minSig = MonitoringMethod.RegeditControl.GetMinSig();
             foreach (var chr in this.checkers)
             {
                 var res = chr.CheckChangeList();

@@ -37,7 +37,7 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
 
         protected override bool DoWork()
         {
-            var minSig = MonitoringMethod.RegistryChecker.GetMinSig() + 100;
+            var minSig = MonitoringMethod.RegeditControl.GetMinSig() + 100;
             foreach (var chr in this.checker)
             {
                 var res = chr.CheckChangeList();

@@ -441,6 +441,7 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
 			// and propagates to the caller, so true is returned only after all of them ran.
 			this.NotifySubscribers(organizationId);
 
+			this.log.Info("Rule pack '{0}' loaded.", rulePackPath);
 			return true;
 		}
 

@@ -27,11 +27,13 @@ namespace VALVOLIX.Common.Threads.Implementations
       worker = new BackgroundWorker {WorkerSupportsCancellation = true};
       worker.DoWork += WorkerDo;
       DoInit();
+      log.Info("{0} initialised.", GetType().Name);
     }
 
     public void Start()
     {
       worker.RunWorkerAsync();
+      log.Info("{0} started.", GetType().Name);
     }
 
     public void Stop()
@@ -40,6 +42,7 @@ namespace VALVOLIX.Common.Threads.Implementations
       // Only requests cancellation and does not wait. The loop ends after the current DoWork and
       // sleep.
       DoStop();
+      log.Info("{0} stopped.", GetType().Name);
     }
 
     protected virtual void DoStop()
