@@ -11,9 +11,21 @@ namespace VALVOLIX.Agent.ValvoLixServer
         {
         }
 
+        /// <summary>
+        /// Each request goes over a channel of its own: a streamed net.tcp channel carries one
+        /// request under Mono.
+        /// </summary>
         public byte[] Send(byte[] request)
         {
-            return base.Channel.Send(request);
+            var channel = base.ChannelFactory.CreateChannel();
+            try
+            {
+                return channel.Send(request);
+            }
+            finally
+            {
+                ((System.ServiceModel.IClientChannel)channel).Close();
+            }
         }
     }
 }
