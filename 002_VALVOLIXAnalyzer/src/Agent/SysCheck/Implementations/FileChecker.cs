@@ -45,6 +45,10 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
             this.info = info;
             this.onchange = onchange;
             DoInit();
+            if (needInit)
+            {
+                log.Warn("Folder '{0}' is not watched yet; it is tried again every period.", info.Path);
+            }
         }
 
         /// <summary>
