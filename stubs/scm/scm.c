@@ -1,6 +1,7 @@
 /* Stand-in for the service control manager part of advapi32.dll (OpenSCManager, OpenService,
  * CreateService, DeleteService, QueryServiceStatus, StartService, ControlService,
- * CloseServiceHandle). The service table is a folder ($VALVOLIX_SCM_DIR, default "scm" in the
+ * CloseServiceHandle) and its audit policy query (AuditQuerySystemPolicy, AuditFree), which answers
+ * from the file auditpol in the same folder that the AUDITPOL stand-in (stubs/bin) writes. The service table is a folder ($VALVOLIX_SCM_DIR, default "scm" in the
  * current folder) with one file per service, named after it, whose first line is its state
  * (1 stopped, 4 running) and whose second line is its executable. Starting and stopping change
  * the recorded state only; no program is run. Mapped to advapi32.dll by VALVOLIXCommon.dll.config. */
@@ -8,6 +9,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <strings.h>
 #include <sys/stat.h>
 #include <unistd.h>
 
@@ -126,4 +128,49 @@ int ControlService(void *service, int control, service_status *status) {
 int CloseServiceHandle(void *handle) {
     if (handle != (void *)1) free(handle);
     return 1;
+}
+
+typedef struct {
+    unsigned char subcategory[16];
+    unsigned int auditing_information;
+    unsigned char category[16];
+} audit_policy_information;
+
+/* A GUID as text, e.g. {0CCE923F-69AE-11D9-BED3-505054503030}. */
+static void guid_text(const unsigned char *g, char *out) {
+    sprintf(out, "{%02X%02X%02X%02X-%02X%02X-%02X%02X-%02X%02X-%02X%02X%02X%02X%02X%02X}",
+            g[3], g[2], g[1], g[0], g[5], g[4], g[7], g[6],
+            g[8], g[9], g[10], g[11], g[12], g[13], g[14], g[15]);
+}
+
+/* Success is bit 1 and failure bit 2; a subcategory AUDITPOL never set has neither. */
+static unsigned int recorded_policy(const char *guid) {
+    char path[4096], line[256], id[64];
+    int success, failure;
+    unsigned int result = 0;
+    FILE *f;
+    snprintf(path, sizeof path, "%s/auditpol", table_dir());
+    if (!(f = fopen(path, "r"))) return 0;
+    while (fgets(line, sizeof line, f)) {
+        if (sscanf(line, "%63s %d %d", id, &success, &failure) == 3 && strcasecmp(id, guid) == 0)
+            result = (success ? 1u : 0u) | (failure ? 2u : 0u);
+    }
+    fclose(f);
+    return result;
+}
+
+int AuditQuerySystemPolicy(const unsigned char *guids, unsigned int count, audit_policy_information **policy) {
+    unsigned int i;
+    char text[64];
+    *policy = calloc(count ? count : 1, sizeof **policy);
+    for (i = 0; i < count; i++) {
+        memcpy((*policy)[i].subcategory, guids + 16 * i, 16);
+        guid_text(guids + 16 * i, text);
+        (*policy)[i].auditing_information = recorded_policy(text);
+    }
+    return 1;
+}
+
+void AuditFree(void *buffer) {
+    free(buffer);
 }

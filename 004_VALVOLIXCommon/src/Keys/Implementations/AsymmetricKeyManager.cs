@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Numerics;
 using System.Security.Cryptography;
 
 namespace VALVOLIX.Common.Keys.Implementations
@@ -25,7 +26,8 @@ namespace VALVOLIX.Common.Keys.Implementations
         }
 
         /// <summary>
-        /// Null when the key or the data does not fit: the data must be whole blocks of the key's size.
+        /// Null when the key or the data does not fit: the data must be whole blocks of the key's
+        /// size, each holding a PKCS#1 v1.5 padded payload for this key.
         /// </summary>
         public byte[] Decrypt(string privateKey, byte[] data)
         {
@@ -34,14 +36,33 @@ namespace VALVOLIX.Common.Keys.Implementations
                 using (var rsa = new RSACryptoServiceProvider())
                 {
                     rsa.FromXmlString(privateKey);
-                    if (data.Length == 0 || data.Length % (rsa.KeySize / 8) != 0) return null;
-                    return Transform(data, rsa.KeySize / 8, block => rsa.Decrypt(block, false));
+                    var key = rsa.ExportParameters(true);
+                    var size = key.Modulus.Length;
+                    if (data.Length == 0 || data.Length % size != 0) return null;
+                    var modulus = ToInteger(key.Modulus);
+                    var exponent = ToInteger(key.D);
+                    var result = new List<byte>();
+                    for (var offset = 0; offset < data.Length; offset += size)
+                    {
+                        var block = BigInteger.ModPow(ToInteger(data.Skip(offset).Take(size).ToArray()), exponent, modulus)
+                            .ToByteArray().Reverse().SkipWhile(x => x == 0).ToArray();
+                        // Unpadded: 00 02 <at least 8 nonzero bytes> 00 <payload>; the leading 00 is dropped above.
+                        var separator = Array.IndexOf(block, (byte)0);
+                        if (block.Length != size - 1 || block[0] != 2 || separator < 9) return null;
+                        result.AddRange(block.Skip(separator + 1));
+                    }
+                    return result.ToArray();
                 }
             }
             catch (Exception)
             {
                 return null;
             }
+        }
+
+        private static BigInteger ToInteger(byte[] bigEndian)
+        {
+            return new BigInteger(bigEndian.Reverse().Concat(new byte[] { 0 }).ToArray());
         }
 
         public byte[] Encrypt(string publicKey, byte[] data)
