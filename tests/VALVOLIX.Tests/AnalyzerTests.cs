@@ -4,45 +4,20 @@ using System.IO;
 using System.Linq;
 using Ionic.Zip;
 using Microsoft.Win32;
-using Unity;
-using Unity.Lifetime;
-using VALVOLIX.Analyzer.Abstract.Cache;
+using VALVOLIX.Agent.Lanchers;
 using VALVOLIX.Analyzer.Agent.Parser.Implementations;
 using VALVOLIX.Analyzer.Agent.SysCheck.Implementations;
-using VALVOLIX.Analyzer.Cache;
 using VALVOLIX.Analyzer.Constants;
 using VALVOLIX.Analyzer.DataContracts;
-using VALVOLIX.Analyzer.Parsers;
-using VALVOLIX.Analyzer.Parsers.Implementations;
 using VALVOLIX.Analyzer.Processors;
-using VALVOLIX.Analyzer.Processors.Implementations;
 using VALVOLIX.Analyzer.Rules;
-using VALVOLIX.Analyzer.Rules.Implementations;
 using VALVOLIX.Analyzer.Statistics;
-using VALVOLIX.Common.Abstract.Parsers;
-using VALVOLIX.Contracts.Agent;
+using VALVOLIX.Common.UnityUtils;
 using VALVOLIX.Contracts.DataContracts;
 using Xunit;
 
 namespace VALVOLIX.Tests
 {
-    /// <summary>
-    /// Records the fired rules by sig.
-    /// </summary>
-    public class RecordingStatistics : IStatisticsAggregator
-    {
-        public readonly List<Tuple<int, string>> Fired = new List<Tuple<int, string>>();
-
-        public void AlertsSent(IEnumerable<AlertData> alerts) { }
-        public Tuple<IEnumerable<AlertData>, IEnumerable<LogItem>> GetAlerts() => null;
-        public void LocalRuleFired(RuleInfo rule, string log) => Fired.Add(Tuple.Create(rule.SigID, log));
-        public void NetRuleFired(RuleInfo rule, string log) => Fired.Add(Tuple.Create(rule.SigID, log));
-        public void PrintStatistics() { }
-        public void RegisterCallback(Action immediateAlarmCallback) { }
-        public void Reset() { }
-        public void SysRuleFired(RuleInfo rule, string log) => Fired.Add(Tuple.Create(rule.SigID, log));
-    }
-
     public static class ShippedPack
     {
         public static string Folder
@@ -69,34 +44,27 @@ namespace VALVOLIX.Tests
 
     public class AnalyzerTests
     {
-        private readonly IUnityContainer container = new UnityContainer();
-        private readonly RecordingStatistics statistics = new RecordingStatistics();
+        private readonly IStatisticsAggregator statistics;
 
         public AnalyzerTests()
         {
-            container.RegisterInstance<IStatisticsAggregator>(statistics);
-            container.RegisterType<IRuleSetItemsCache, AgentRuleSetItemsCache>(new ContainerControlledLifetimeManager());
-            container.RegisterType<IRuleSetProcessor, RuleSetProcessor>(new ContainerControlledLifetimeManager());
-            container.RegisterType<IAgentConfigParser, AgentConfigParser>();
-            container.RegisterType<IAlertCategoryParser, AlertCategoryParser>();
-            container.RegisterType<IDecoderParser, DecoderParser>();
-            container.RegisterType<INetRulesParser, NetRulesParser>();
-            container.RegisterType<IRuleParser, RuleParser>();
-            container.RegisterType<IRuleProcessor, RuleProcessor>();
-            container.RegisterType<IRuleSetProcessorFacade, RuleSetProcessorFacade>();
-            container.RegisterType<IDecoderProcessor, DecoderProcessor>();
-            container.RegisterType<IAnalysisProcessor, AnalysisProcessor>();
-            container.RegisterType<IRulePackParser, RulePackParser>();
-            container.RegisterType<IRulePackProcessor, RulePackProcessor>();
-            container.Resolve<IRuleSetProcessorFacade>().LoadRuleSet(ShippedPack.Folder);
+            new AgentBuilder().Build();
+            ServiceContainer.Resolve<IRuleSetProcessorFacade>().LoadRuleSet(ShippedPack.Folder);
+            statistics = ServiceContainer.Resolve<IStatisticsAggregator>();
+            statistics.Reset();
         }
 
-        private IAnalysisProcessor Analysis => container.Resolve<IAnalysisProcessor>();
+        /// <summary>
+        /// The sig of each fired rule, once per firing.
+        /// </summary>
+        private int[] Fired() => statistics.GetAlerts().Item1.SelectMany(x => Enumerable.Repeat(int.Parse(x.SigId), x.Details.Sum(d => d.Count))).OrderBy(x => x).ToArray();
+
+        private static IAnalysisProcessor Analysis => ServiceContainer.Resolve<IAnalysisProcessor>();
 
         [Fact]
         public void ShippedPackLoadsAllItsParts()
         {
-            var processor = container.Resolve<IRuleSetProcessor>();
+            var processor = ServiceContainer.Resolve<IRuleSetProcessor>();
             var id = AgentConstants.OrganizationId;
             Assert.Equal(new[] { "windows", "sshd" }, processor.GetWindowsDecoders(id).Select(x => x.Name));
             Assert.Equal(new[] { 100, 200 }, processor.GetRules(id).Select(x => x.SigID));
@@ -114,7 +82,7 @@ namespace VALVOLIX.Tests
             Analysis.Process(new LogCacheItem("Dec 14 10:00:01 host1 sshd[12]: Accepted password for bob", LogCacheType.Other));
             Analysis.Process(new LogCacheItem("Dec 14 10:00:02 host1 cron[3]: Failed password", LogCacheType.Other));
             Analysis.Process(new LogCacheItem("error at Dec 14 10:00:03", LogCacheType.Other));
-            Assert.Equal(200, statistics.Fired.Single().Item1);
+            Assert.Equal(new[] { 200 }, Fired());
         }
 
         [Fact]
@@ -122,7 +90,7 @@ namespace VALVOLIX.Tests
         {
             Analysis.Process(new LogCacheItem(EventLogTests.FailedLogon, LogCacheType.EventLog));
             Analysis.Process(new LogCacheItem(EventLogTests.FailedLogon.Replace("4625", "4624"), LogCacheType.EventLog));
-            Assert.Equal(100, statistics.Fired.Single().Item1);
+            Assert.Equal(new[] { 100 }, Fired());
         }
 
         [Fact]
@@ -130,13 +98,13 @@ namespace VALVOLIX.Tests
         {
             Analysis.ProcessFileEvent(new SpecialEventInfo { Log = "Created - /tmp/a.txt", Date = DateTime.Now });
             Analysis.ProcessProcessEvent(new SpecialEventInfo { Log = "sleep - sleep 5 ", Date = DateTime.Now });
-            Assert.Equal(new[] { 300, 400 }, statistics.Fired.Select(x => x.Item1));
+            Assert.Equal(new[] { 300, 400 }, Fired());
         }
 
         [Fact]
         public void RulePackZipIsUnpackedIntoANewFolderAndLoaded_BrokenZipIsNot()
         {
-            var packs = container.Resolve<IRulePackProcessor>();
+            var packs = ServiceContainer.Resolve<IRulePackProcessor>();
             var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             try
             {
