@@ -110,8 +110,8 @@ namespace VALVOLIX.Tests
 
     public class EventLogTests
     {
-        public const string FailedLogon =
-            "<Event xmlns='http://schemas.microsoft.com/win/2004/08/events/event'><System><EventID>4625</EventID>" +
+        public const string FailedLogon = "<Event xmlns='http://schemas.microsoft.com/win/2004/08/events/event'>" + FailedLogonBody;
+        public const string FailedLogonBody = "<System><EventID>4625</EventID>" +
             "<Computer>pc1</Computer><Channel>Security</Channel></System><EventData>" +
             "<Data Name='TargetUserName'>alice</Data><Data Name='TargetDomainName'>CORP</Data>" +
             "<Data Name='FailureReason'>%%2313</Data><Data Name='LogonType'>3</Data>" +
@@ -126,22 +126,28 @@ namespace VALVOLIX.Tests
             Assert.Contains(L10n.Properties.Resources.Event_4625_2313, text);
             Assert.Contains(L10n.Properties.Resources.Event_SourceIpAddress_Label + " 10.1.1.5", text);
             Assert.Equal("plain text", new EventLogPreprocessor().Preprocess("plain text"));
+
+            var serviceInstalled = new EventLogPreprocessor().Preprocess("<Event><System><EventID>7045</EventID><Channel>System</Channel></System>" +
+                "<EventData><Data Name='ServiceName'>svc1</Data><Data Name='ImagePath'>C:\\svc1.exe</Data></EventData></Event>");
+            Assert.Contains(L10n.Properties.Resources.Event_ServiceImageFullPath_Label + " C:\\svc1.exe", serviceInstalled);
         }
 
         [Theory]
         [InlineData("100", FailedLogon, "deviceFacility=eventlog cat=LoginControl duser=alice")]
+        [InlineData("100", "<Event>" + FailedLogonBody, "deviceFacility=eventlog cat=LoginControl duser=alice")]
         [InlineData("750000", "Installed: app1", "deviceFacility=newsoft cat=InstallAppControl")]
         [InlineData("700000", "output a=b", "deviceFacility=command_control cat=CommandControl msg=output a\\=b")]
         [InlineData("800000", "app line", "deviceFacility=applog cat=AppControl msg=app line")]
         [InlineData("790000", "file created: C:\\a.txt hash: 00ff", "cat=SystemActivity filePath=C:\\a.txt LantevanVALVOLIXFileHash=00ff")]
         [InlineData("2000001", "[**] [1:2000001:1] scan [**] {TCP} 10.0.0.1:1234 -> 10.0.0.2:80", "deviceFacility=snort cat=NetAgentRules src=10.0.0.1 spt=1234 dst=10.0.0.2 dpt=80")]
+        [InlineData("2000001", null, "|2000001|alert|6|LantevanIDSHShost=host1")]
         [InlineData("5000000", "none", "deviceFacility=none cat=none")]
         public void CefLineFollowsTheMethodFamilyOfTheSig(string sig, string log, string expected)
         {
             var message = new CefMessage
             {
                 Alert = new AlertData { SigId = sig, Description = "alert", Level = 1, Total = 1 },
-                Log = new LogItem { Log = log },
+                Log = log == null ? null : new LogItem { Log = log },
                 Name = "host1",
                 Category = "cat1",
                 DateTimeOffset = new DateTime(2026, 1, 2, 3, 4, 5)
@@ -149,6 +155,34 @@ namespace VALVOLIX.Tests
             var line = Encoding.UTF8.GetString(new CefConverter().ConvertCefMessage(message, "srv", Guid.Empty, "org"));
             Assert.StartsWith("Jan 02 03:04:05.000 HS-Server CEF:1|Lantevan|IDS HS|", line);
             Assert.Contains(expected, line);
+        }
+
+        [Fact]
+        public void CefTimeIsUtcAndALongHashAlertKeepsTheByteBudget()
+        {
+            var tz = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Europe/Moscow");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                var message = new CefMessage
+                {
+                    Alert = new AlertData { SigId = "790000", Description = "alert", Level = 1, Total = 1 },
+                    Log = new LogItem { Log = "file created: C:\\" + new string('a', 2000) + " hash: 00ff" },
+                    Name = "host1",
+                    Category = "cat1",
+                    DateTimeOffset = new DateTime(1970, 1, 1, 3, 0, 1, DateTimeKind.Local)
+                };
+                var bytes = new CefConverter().ConvertCefMessage(message, "srv", Guid.Empty, "org");
+                Assert.Contains(" rt=1000 ", Encoding.UTF8.GetString(bytes));
+                Assert.EndsWith("cat=SystemActivity", Encoding.UTF8.GetString(bytes));
+                Assert.True(bytes.Length <= 1200);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", tz);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
     }
 
@@ -174,6 +208,10 @@ namespace VALVOLIX.Tests
 
             response.Data[0][1] = Encoding.Default.GetBytes("bob\0");
             Assert.Equal("bob", new UdbResponseParser().ParseSysInfoResponse(response).CurrentUserName);
+
+            response.ColumnIds[2] = 37;
+            response.Data[0][2] = BitConverter.GetBytes(86400);
+            Assert.Equal(new DateTime(1970, 1, 2, 0, 0, 0, DateTimeKind.Utc), new UdbResponseParser().ParseSysInfoResponse(response).LastActivity);
         }
     }
 }

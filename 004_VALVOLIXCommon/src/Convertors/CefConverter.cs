@@ -54,7 +54,7 @@ namespace VALVOLIX.Common.Convertors
 		{
 			var dateString = message.DateTimeOffset.ToString("MMM dd HH:mm:ss.fff", culture);
 
-			long timestamp = (long)(message.DateTimeOffset.Subtract(new DateTime(1970, 1, 1))).TotalMilliseconds;
+			long timestamp = (long)(message.DateTimeOffset.ToUniversalTime().Subtract(new DateTime(1970, 1, 1))).TotalMilliseconds;
 
 			var output =
 				String.Format("{0} HS-Server CEF:1|Lantevan|IDS HS|{1}|{2}|{3}|{4}|LantevanIDSHShost={5} LantevanIDSHShostId={6} ExternalID={7} deviceExternalId={8} cnt={9} dvc={10} dvcmac={11} rt={12}{13} LantevanVALVOLIXThreatcat={14}",
@@ -196,7 +196,9 @@ namespace VALVOLIX.Common.Convertors
 						var str4 = message.Log.Log
 									.Replace("file created: ", "filePath=")
 									.Replace("hash: ", "LantevanVALVOLIXFileHash=");
-						return "deviceFacility=integritycontrol cat=SystemActivity " + str4;
+						const string str5 = "deviceFacility=integritycontrol cat=SystemActivity";
+						// Like the msg of the other methods, the hash details are sent whole or not at all.
+						return Encoding.UTF8.GetByteCount(str5 + " " + str4) <= lastSize ? str5 + " " + str4 : str5;
 					default:
 						return "deviceFacility=none cat=none";
 				}
@@ -234,7 +236,7 @@ namespace VALVOLIX.Common.Convertors
 				return message.Alert.SigId;
 			}
 
-			var logMessage = message.Log.Log.Trim();
+			var logMessage = (message.Log?.Log ?? string.Empty).Trim();
 
 			if (logMessage.StartsWith("[**]"))
 			{

@@ -50,7 +50,7 @@ namespace VALVOLIX.Common.Convertors
             // xmlns="..."> becomes <Event>. Any other attribute between "xmlns" and that ">" is
             // cut as well.
             int firstIndex = logMessage.IndexOf("xmlns", StringComparison.Ordinal);
-            int lastIndex = logMessage.IndexOf(">", firstIndex, StringComparison.Ordinal);
+            int lastIndex = firstIndex > 0 ? logMessage.IndexOf(">", firstIndex, StringComparison.Ordinal) : -1;
             // The cut is applied only when "xmlns" is found after position 0; otherwise the
             // message is deserialized as it stands.
             Event eventLog = XmlTools.SafeDeserialize<Event>(firstIndex > 0
@@ -121,7 +121,7 @@ namespace VALVOLIX.Common.Convertors
             {
                 case "4624":
                     // вход учетной записи в систему
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.LoginControl, cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.LoginControl.GetCategory(), cs1Label);
                     sb.Append(result);
                     sb.Append(" duser=" +
                               GetDataByName(eventLog, "TargetUserName").ExtSubstring(50));
@@ -148,7 +148,7 @@ namespace VALVOLIX.Common.Convertors
                     return sb.ToString();
                 case "4625":
                     // не выполнена попытка входа в систему с использованием учетной записи
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.LoginControl, cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.LoginControl.GetCategory(), cs1Label);
                     sb.Append(result);
                     sb.Append(" duser=" +
                               GetDataByName(eventLog, "TargetUserName").ExtSubstring(50));
@@ -197,7 +197,7 @@ namespace VALVOLIX.Common.Convertors
                 // the bare template. These fields have no length cap.
                 case "1102":
                     // очищен журнал событий безопасности
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity, cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), cs1Label);
                     sb.Append(result);
                     sb.Append(" suser=" +
                               GetDataByName(eventLog, "SubjectUserName"));
@@ -215,7 +215,7 @@ namespace VALVOLIX.Common.Convertors
                     return sb.ToString();
                 case "4672":
                     // выдача специальных привилегий учетной записи
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.LoginControl, cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.LoginControl.GetCategory(), cs1Label);
                     sb.Append(result);
                     sb.Append(" suser=" +
                               GetDataByName(eventLog, "SubjectUserName").ExtSubstring(50));

@@ -64,7 +64,7 @@ namespace VALVOLIX.Common.Convertors
             }
             catch
             {
-                return string.Empty;
+                return GetMsgParameter(data, lastSize);
             }
         }
 

@@ -249,11 +249,11 @@ namespace VALVOLIX.Common.EventLogs
                         result.AppendLine(string.Format("{0} {1}", L10n.Properties.Resources.Event_AliasService_Label, GetDataByName(eventLog, "param4")));
                         return result.ToString();
                     case "7045":
-                        // Same heading and labels as 4697, but the start type and account are read
-                        // from "StartType" and "AccountName".
+                        // Same heading and labels as 4697, but the image path, start type and account
+                        // are read from "ImagePath", "StartType" and "AccountName".
                         result.AppendLine(L10n.Properties.Resources.Event_ServiceCreation);
                         result.AppendLine(string.Format("{0} {1}", L10n.Properties.Resources.Event_ServiceName_Label, GetDataByName(eventLog, "ServiceName")));
-                        result.AppendLine(string.Format("{0} {1}", L10n.Properties.Resources.Event_ServiceImageFullPath_Label, GetDataByName(eventLog, "ServiceFileName")));
+                        result.AppendLine(string.Format("{0} {1}", L10n.Properties.Resources.Event_ServiceImageFullPath_Label, GetDataByName(eventLog, "ImagePath")));
                         result.AppendLine(string.Format("{0} {1}", L10n.Properties.Resources.Event_ServiceType_Label, GetDataByName(eventLog, "ServiceType")));
                         result.AppendLine(string.Format("{0} {1}", L10n.Properties.Resources.Event_ServiceStartType_Label, GetDataByName(eventLog, "StartType")));
                         result.AppendLine(string.Format("{0} {1}", L10n.Properties.Resources.Event_ServiceAccount_Label, GetDataByName(eventLog, "AccountName")));

@@ -61,9 +61,7 @@ namespace VALVOLIX.Common.ServiceControllers.Implementations
 			else
 			{
 				eventLog.WriteEntry($"Ошибка при запуске {HybridLaunchApplication.DisplayName}.", EventLogEntryType.Error);
-				// Strips the ".vshost" suffix the process name carries under the Visual Studio
-				// hosting process, so the same name is passed as in a normal run.
-				ServiceInstaller.StopService(Process.GetCurrentProcess().ProcessName.Replace(".vshost", string.Empty));
+				ServiceInstaller.StopService(ServiceName);
 			}
 		}
 

@@ -140,13 +140,13 @@ namespace VALVOLIX.Common.ViPNet.Udb
 
     private DateTime? ParseTime(byte[] data)
     {
-      // Only a 4-byte value is converted; any other length yields null.
+      // Only a 4-byte value, seconds since 1970 (UTC), is converted; any other length yields null.
       if (data == null || data.Length != 4)
       {
         return null;
       }
 
-      return DateTime.FromFileTimeUtc(BitConverter.ToInt32(data, 0));
+      return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(BitConverter.ToUInt32(data, 0));
     }
   }
 }
