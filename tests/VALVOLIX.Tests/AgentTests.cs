@@ -98,5 +98,21 @@ namespace VALVOLIX.Tests
                 File.WriteAllText(file, shipped);
             }
         }
+
+        [Fact]
+        public void StartFailsAndKeepsTheSettingsWhileTheirFileIsLocked()
+        {
+            var file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "settings.xml");
+            var shipped = File.ReadAllText(file);
+            var launcher = new AgentLauncher();
+            using (new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                Assert.False(launcher.Start());
+            }
+
+            Assert.True(launcher.Stop());
+            Assert.Equal(shipped, File.ReadAllText(file));
+            new AgentBuilder().Build();
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Thrift.Protocol;
@@ -35,7 +36,11 @@ namespace VALVOLIX.Tests
         {
             var settings = ServiceContainer.Resolve<ISettingsProvider>();
             settings.ClientPlusRulesId = -1;
+            var root = Path.Combine(Path.GetTempPath(), "valvolix-eventlog-" + Guid.NewGuid());
+            Directory.CreateDirectory(Path.Combine(root, "Kaspersky Event Log"));
+            Environment.SetEnvironmentVariable("VALVOLIX_EVENTLOG_ROOT", root);
             var server = ServiceContainer.BuildUp(new ClientPlusServer());
+            ServiceContainer.Resolve<IKavEventLogWatcher>().Init();
             server.Init();
             server.Start();
             try
@@ -65,6 +70,8 @@ namespace VALVOLIX.Tests
             {
                 server.Stop();
                 settings.ClientPlusRulesId = -1;
+                Environment.SetEnvironmentVariable("VALVOLIX_EVENTLOG_ROOT", null);
+                Directory.Delete(root, true);
             }
         }
 

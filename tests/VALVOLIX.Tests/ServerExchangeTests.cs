@@ -126,13 +126,58 @@ namespace VALVOLIX.Tests
         [Theory]
         [InlineData(new byte[] { 6, (byte)'n', (byte)'o' })]
         [InlineData(new byte[0])]
-        public void RefusalOrEmptyReplyLeavesTheSettings(byte[] reply)
+        public void RefusalOrEmptyReplyLeavesTheSettingsAndTheAlerts(byte[] reply)
         {
+            Fire(100, "failed logon");
             peer.Handler = request => reply;
             ServiceContainer.Resolve<IAgentStateReporter>().SendReport();
             Assert.Single(peer.Requests);
             Assert.Equal(15, settings.ServerPollPeriod);
             Assert.Equal("1", settings.RuleSetVersion);
+            Assert.Equal("100", ServiceContainer.Resolve<IStatisticsAggregator>().GetAlerts().Item1.Single().SigId);
+        }
+
+        [Fact]
+        public void AConfigThatFailsDoesNotBlockTheNextOne()
+        {
+            peer.Handler = request => Decode(request)[0] == (byte)HostMessageTypes.Rules
+                ? new byte[] { 1, 2, 3 }
+                : Reply(encoder.EncodeHostConfig(new HostConfig { PollPeriod = 7, Status = HostStatus.Active, RulesSetVersion = "2" }));
+            Assert.ThrowsAny<Exception>(() => ServiceContainer.Resolve<IAgentStateReporter>().SendReport());
+
+            peer.Handler = request => Reply(encoder.EncodeHostConfig(new HostConfig { PollPeriod = 9, Status = HostStatus.Active, RulesSetVersion = "1" }));
+            ServiceContainer.Resolve<IAgentStateReporter>().SendReport();
+            Assert.Equal(9, settings.ServerPollPeriod);
+        }
+
+        [Fact]
+        public void CriticalAlertIsReportedAtOnce()
+        {
+            var statistics = ServiceContainer.Resolve<IStatisticsAggregator>();
+            var reporter = ServiceContainer.Resolve<IAgentStateReporter>();
+            var reports = new List<HostData>();
+            peer.Handler = request =>
+            {
+                reports.Add(encoder.DecodeHostData(Decode(request)));
+                return Reply(encoder.EncodeHostConfig(new HostConfig { PollPeriod = 15, CriticalAlertLevel = 3, Status = HostStatus.Active, RulesSetVersion = "1" }));
+            };
+            settings.CriticalAlertLevel = 3;
+            statistics.RegisterCallback(() => reporter.SendReport(false));
+            try
+            {
+                statistics.LocalRuleFired(new RuleInfo { SigID = 100, Level = 2, Comment = "low" }, "same text");
+                statistics.LocalRuleFired(new RuleInfo { SigID = 100, Level = 2, Comment = "low" }, "same text ");
+                Assert.Empty(reports);
+                Assert.Equal(2, statistics.GetAlerts().Item1.Single().Details.Single().Count);
+
+                statistics.LocalRuleFired(new RuleInfo { SigID = 101, Level = 3, Comment = "critical" }, "critical text");
+                Assert.Equal(2, reports.Single().Alerts.Count);
+                Assert.Equal(2, reports.Single().Logs.Count);
+            }
+            finally
+            {
+                statistics.RegisterCallback(null);
+            }
         }
 
         [Fact]

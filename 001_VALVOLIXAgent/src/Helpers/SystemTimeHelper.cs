@@ -1,6 +1,7 @@
 namespace VALVOLIX.Agent.Helpers
 {
     using System;
+    using System.ComponentModel;
     using System.Runtime.InteropServices;
 
     using NLog;
@@ -28,8 +29,8 @@ namespace VALVOLIX.Agent.Helpers
         {
             // The kernel32 SetSystemTime call takes UTC, so the local offset is removed first.
             date -= TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
-            // If the difference from DateTime.Now is under 30 seconds, the clock is left as it is.
-            if (Math.Abs((DateTime.Now - date).TotalSeconds) < 30)
+            // If the difference from DateTime.UtcNow is under 30 seconds, the clock is left as it is.
+            if (Math.Abs((DateTime.UtcNow - date).TotalSeconds) < 30)
             {
                 return;
             }
@@ -51,9 +52,12 @@ namespace VALVOLIX.Agent.Helpers
                     wSecond = (ushort)date.Second
                 };
 
-                // The return value of the native call is not checked. The info line below is
-                // written whenever no exception is thrown.
-                SetSystemTime(ref serverTime);
+                // A zero return means the clock was not set; the error goes to the catch below.
+                if (SetSystemTime(ref serverTime) == 0)
+                {
+                    throw new Win32Exception(Marshal.GetLastWin32Error());
+                }
+
                 log.Info(
                     "Agent time synchronized with server. Old agent time: {0} {1}. Server time: {2} {3}",
                     oldTime.ToShortDateString(),
@@ -75,7 +79,7 @@ namespace VALVOLIX.Agent.Helpers
         /// If the function succeeds, the return value is nonzero.
         /// If the function fails, the return value is zero.
         /// </returns>
-        [DllImport("kernel32.dll", EntryPoint = "SetSystemTime")]
+        [DllImport("kernel32.dll", EntryPoint = "SetSystemTime", SetLastError = true)]
         private static extern uint SetSystemTime(ref SystemTime lpSystemTime);
 
         #endregion

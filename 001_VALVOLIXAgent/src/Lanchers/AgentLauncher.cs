@@ -27,6 +27,8 @@ namespace VALVOLIX.Agent.Lanchers
     using VALVOLIX.Contracts.Enums;
     using VALVOLIX.Analyzer.Rules;
 
+    using NLog;
+
     /// <summary>
     /// Класс запуска агента.
     /// </summary>
@@ -48,6 +50,8 @@ namespace VALVOLIX.Agent.Lanchers
         /// Все потоки агента.
         /// </summary>
         private List<IThread> threads;
+
+        private readonly Logger log = LogManager.GetLogger(typeof(AgentLauncher).ToString());
 
         #endregion
 
@@ -80,13 +84,18 @@ namespace VALVOLIX.Agent.Lanchers
         /// </summary>
         public bool Start()
         {
-            // The work runs on a BackgroundWorker, so Start returns true at once and the
-            // container, rules and threads are set up only after that. Anything that fails in
-            // DoStart does not change this return value.
-            var worker = new BackgroundWorker();
-            worker.DoWork += this.DoStart;
-            worker.RunWorkerAsync();
-            return true;
+            // The container, rules and threads are set up before Start returns (the service wrapper
+            // already calls it on a thread of its own), so a failure in DoStart returns false.
+            try
+            {
+                this.DoStart(this, new DoWorkEventArgs(null));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                log.Error(ex);
+                return false;
+            }
         }
 
         /// <summary>
@@ -94,9 +103,9 @@ namespace VALVOLIX.Agent.Lanchers
         /// </summary>
         public bool Stop()
         {
-            // threads is assigned only inside DoStart. Threads are stopped one at a time, in the
-            // order they were added.
-            this.threads.ForEach(x => x.Stop());
+            // threads is assigned only inside DoStart, so it is null before a start or after an
+            // early failure. Threads are stopped one at a time, in the order they were added.
+            this.threads?.ForEach(x => x.Stop());
             return true;
         }
 

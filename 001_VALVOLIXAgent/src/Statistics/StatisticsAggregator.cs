@@ -339,7 +339,7 @@ namespace VALVOLIX.Agent.Statistics
             sourceLog = sourceLog.Replace("\0", " ");
             // Identical text reuses the existing log id, so several alerts can reference one
             // entry.
-            LogItem logItem = logsCache.Where(x => x.Value.Log == sourceLog).Select(x => x.Value).FirstOrDefault();
+            LogItem logItem = logsCache.Where(x => x.Value.Log == sourceLog.Trim()).Select(x => x.Value).FirstOrDefault();
             if (logItem == null)
             {
                 int id = GetNewLogId();
@@ -357,10 +357,12 @@ namespace VALVOLIX.Agent.Statistics
                 if (details != null)
                 {
                     details.Count++;
+                    CheckForImmediateAlert(rule.Level);
                     return;
                 }
                 AlertItem item = new AlertItem { Count = 1, LogId = logItem.Id };
                 cachedAlert.Details.Add(item);
+                CheckForImmediateAlert(rule.Level);
                 return;
             }
             AlertData alert = new AlertData
@@ -372,6 +374,7 @@ namespace VALVOLIX.Agent.Statistics
                                                  Details = new List<AlertItem> { new AlertItem { Count = 1, LogId = logItem.Id } }
                                              };
             alertsCache.Add(rule.SigID, alert);
+            CheckForImmediateAlert(rule.Level);
         }
     }
 }

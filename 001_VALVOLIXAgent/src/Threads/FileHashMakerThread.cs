@@ -55,9 +55,10 @@ namespace VALVOLIX.Agent.Threads
                 try
                 {
                     using (var bs = new BufferedStream(File.OpenRead(item.Item1), 1200000))
+                    using (var md5 = MD5.Create())
                     {
                         // Uppercase hex without dashes: 32 characters for an MD5 digest.
-                        hash = BitConverter.ToString(MD5.Create().ComputeHash(bs)).Replace("-", string.Empty);
+                        hash = BitConverter.ToString(md5.ComputeHash(bs)).Replace("-", string.Empty);
                     }                    
                 }
                 catch (Exception)

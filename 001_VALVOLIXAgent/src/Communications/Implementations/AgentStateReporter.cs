@@ -164,8 +164,12 @@ namespace VALVOLIX.Agent.Communications.Implementations
 
             bool clear;
             var config = this.SendHostData(hostData, out clear);
-            // The collected alerts are passed to AlertsSent whether or not a config came back.
-            this.StatisticsAggregator.AlertsSent(hostData.Alerts);
+            // The collected alerts leave the cache once the server has answered, or when the report
+            // was too large to send at all; otherwise they go with the next report.
+            if (config != null || clear)
+            {
+                this.StatisticsAggregator.AlertsSent(hostData.Alerts);
+            }
             // The payload stayed over MaxPossibleLength even without log text, so nothing was
             // sent. The report is built again as a retry.
             if (clear)
@@ -390,6 +394,8 @@ namespace VALVOLIX.Agent.Communications.Implementations
                 {
                     return Client;
                 }
+
+                Client.Abort();
             }
 
             try
@@ -477,10 +483,14 @@ namespace VALVOLIX.Agent.Communications.Implementations
 
             this.processConfig = true;
 
-            var ret = this.DoProcessConfig(config);
-            this.processConfig = false;
-
-            return ret;
+            try
+            {
+                return this.DoProcessConfig(config);
+            }
+            finally
+            {
+                this.processConfig = false;
+            }
         }
 
         /// <summary>Отослать данные на сервер.</summary>

@@ -49,7 +49,7 @@ namespace VALVOLIX.Agent.Plus.Implementations
             {
                 // When the queue is full, the new entry is dropped with a warning and the older
                 // entries are kept.
-                if (items.Count > MaxLength)
+                if (items.Count >= MaxLength)
                 {
                     log.Warn("Queue ClientLogCache is full.");
                     return;

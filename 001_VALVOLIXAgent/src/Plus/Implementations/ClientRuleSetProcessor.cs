@@ -82,12 +82,13 @@ namespace VALVOLIX.Agent.Plus.Implementations
         {
             try
             {
-                // Order matters: the rules are converted and saved before the id is stored and
-                // subscribers run. If any earlier step fails, the old id stays and no one is
-                // notified.
+                // Order matters: the rules are converted and saved before they, the id and the
+                // subscribers change. If any earlier step fails, the old rules and id stay and no
+                // one is notified.
                 rules = rules.Trim();
-                this.netRules = RuleConverter.Convert(rules, RuleTemplate);
-                NetRulesParser.Save(Path.Combine(this.SettingsProvider.RuleStoragePath, ClientRulesFolderName, ClientRulesFileName), this.netRules);
+                var converted = RuleConverter.Convert(rules, RuleTemplate);
+                NetRulesParser.Save(Path.Combine(this.SettingsProvider.RuleStoragePath, ClientRulesFolderName, ClientRulesFileName), converted);
+                this.netRules = converted;
                 SettingsProvider.ClientPlusRulesId = code;
                 this.NotifySubscribers();
             }

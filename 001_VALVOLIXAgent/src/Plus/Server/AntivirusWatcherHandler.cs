@@ -42,11 +42,11 @@ namespace VALVOLIX.Agent.Plus.Server
         {
             try
             {
-                // The setting is stored before the watcher is toggled. If ChangeState throws, the
-                // flag stays changed, and the exception is only logged, so the caller gets no
-                // error.
-                SettingsProvider.IsAntivirusActivated = enable;
+                // The setting is stored after the watcher is toggled. If ChangeState throws, the
+                // flag keeps the old state, and the exception is only logged, so the caller gets
+                // no error.
                 KavEventLogWatcher.ChangeState(enable);
+                SettingsProvider.IsAntivirusActivated = enable;
             }
             catch (Exception e)
             {

@@ -405,11 +405,13 @@ namespace VALVOLIX.Agent.Settings.Implementations
             {
                 agentSettings = settingsParser.Load(GetSettingsFilePath());
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is IOException) || ex is FileNotFoundException)
             {
                 log.Error(ex);
-                // On any load failure the defaults are saved, replacing the unreadable or missing
-                // file: version "1", critical level 3, self-test 360, poll 15.
+                // A missing or unparsable file is replaced by the defaults: version "1", critical
+                // level 3, self-test 360, poll 15. A file that exists but cannot be opened now (an
+                // IOException, e.g. a lock) is kept; the error reaches the caller and the next
+                // access reads the file again.
                 agentSettings = new AgentSettings { RulesSetVersion = "1", CriticalAlertLevel = 3, SelfTestPeriod = 360, PollPeriod = 15 };
                 SaveSettings();
             }

@@ -68,20 +68,23 @@ namespace VALVOLIX.Agent.Threads.Mining
                 {
                     // create source
                     var query = new EventLogQuery(source, PathType.LogName);
+                    EventLogWatcher watcher = null;
                     try
                     {
                         // init new watcher
-                        var watcher = new EventLogWatcher(query);
+                        watcher = new EventLogWatcher(query);
                         watcher.EventRecordWritten += this.WatcherEventRecordWritten;
                         watcher.Enabled = true;
                         this.sources.Add(new Tuple<string, EventLogWatcher>(source, watcher));
                     }
                     catch (EventLogNotFoundException)
                     {
+                        watcher?.Dispose();
                         this.log.Warn("Event log source \"{0}\" not found.", source);
                     }
                     catch (Exception e)
                     {
+                        watcher?.Dispose();
                         this.log.Error(e);
                     }
                 }

@@ -111,8 +111,9 @@ namespace VALVOLIX.Agent.Threads.Mining
                     }
                 }
             }
-            // Equal counts are taken to mean that no tracked file has dropped out.
-            if (listFilePosition.Count == files.Count) return;
+            // Equal counts are taken to mean that no tracked file has dropped out. A file matched
+            // by two entries is counted once.
+            if (listFilePosition.Count == files.Distinct().Count()) return;
             //если количество файлов отличается удаляем файлы, удалённые/ неактуальные после изменения настроек. 
             foreach (FilePosition item in listFilePosition.Where(item => !files.Exists(x => x == item.File)).ToList())
             {

@@ -1,6 +1,7 @@
 namespace VALVOLIX.Agent.Threads.SystemCheck
 {
     using System;
+    using System.Linq;
     using System.Text;
     using System.Text.RegularExpressions;
 
@@ -46,6 +47,13 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
                 return false;
             }
             var info = this.RuleSetProcessorFacade.GetProcessesChangerSettings();
+            // As in the file checks, an empty mask keeps every process; otherwise the matching
+            // processes are kept, or dropped when Exclude is set.
+            res = res.Where(x => string.IsNullOrEmpty(info.Mask) || this.MaskRegex.IsMatch(x) != info.Exclude).ToList();
+            if (res.Count == 0)
+            {
+                return false;
+            }
             
             this.log.Info("Мониторинг процессов, появилось новых записей: {0}.", res.Count);
             var minSig = MonitoringMethod.ProcessControl.GetMinSig();

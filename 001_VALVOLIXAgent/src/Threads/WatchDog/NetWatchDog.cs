@@ -180,6 +180,7 @@ namespace VALVOLIX.Agent.Threads.WatchDog
             log.Debug("Sensor service {0} stopped.", sensorServiceName);
         }
 
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         private void UpdateSensorIpAddressesInConfig()
         {
             try
