@@ -82,7 +82,9 @@ namespace VALVOLIX.Tests
             Analysis.Process(new LogCacheItem("Dec 14 10:00:01 host1 sshd[12]: Accepted password for bob", LogCacheType.Other));
             Analysis.Process(new LogCacheItem("Dec 14 10:00:02 host1 cron[3]: Failed password", LogCacheType.Other));
             Analysis.Process(new LogCacheItem("error at Dec 14 10:00:03", LogCacheType.Other));
-            Assert.Equal(new[] { 200 }, Fired());
+            Analysis.Process(new LogCacheItem("Dec 14 10:00:04 host1 reboot", LogCacheType.Other));
+            Analysis.Process(new LogCacheItem("[5710:7]", LogCacheType.Other));
+            Assert.Equal(new[] { 200, 5710 }, Fired());
         }
 
         [Fact]
@@ -111,11 +113,35 @@ namespace VALVOLIX.Tests
                 Assert.True(packs.UnpackToFolderAndLoad(AgentConstants.OrganizationId, folder, ShippedPack.Zip(ShippedPack.Folder)));
                 Assert.True(File.Exists(Path.Combine(folder, "rules", "local_rules.xml")));
                 Assert.False(packs.UnpackToFolderAndLoad(AgentConstants.OrganizationId, folder, new byte[] { 1, 2, 3 }));
+
+                var sourcesOnly = Guid.NewGuid();
+                Assert.True(packs.UnpackAndLoad(sourcesOnly, ShippedPack.Zip(ShippedPack.Folder), false));
+                Assert.Empty(ServiceContainer.Resolve<IRuleSetProcessor>().GetRules(sourcesOnly));
             }
             finally
             {
                 if (Directory.Exists(folder)) Directory.Delete(folder, true);
             }
+        }
+    }
+
+    public class RuleParserTests
+    {
+        [Fact]
+        public void IgnorePeriodStaysBesideMatchersAndAChildIsAttachedOncePerParent()
+        {
+            var file = Path.GetTempFileName();
+            File.WriteAllText(file, "<group name=\"g,\">" +
+                "<rule id=\"1\" level=\"1\"><match>a</match></rule><rule id=\"2\" level=\"1\"><match>b</match></rule>" +
+                "<rule id=\"3\" level=\"1\" ignore=\"60\"><if_sid>1, 2</if_sid><user>bob</user></rule>" +
+                "<rule id=\"4\" level=\"1\"><if_sid>3</if_sid><match>c</match></rule></group>");
+            var rules = new VALVOLIX.Analyzer.Parsers.Implementations.RuleParser().LoadRulesFromFile(file);
+            File.Delete(file);
+
+            var third = rules.Single(x => x.SigID == 1).IfSigChildren.Single();
+            Assert.Same(third, rules.Single(x => x.SigID == 2).IfSigChildren.Single());
+            Assert.Equal(60, third.IgnorePeriod);
+            Assert.Equal(4, third.IfSigChildren.Single().SigID);
         }
     }
 
@@ -153,7 +179,7 @@ namespace VALVOLIX.Tests
         {
             var path = @"Software\ValvolixTests\" + Guid.NewGuid().ToString("N");
             using (var key = Registry.CurrentUser.CreateSubKey(path))
-            using (var sub = key.CreateSubKey("sub"))
+            using (var sub = key.CreateSubKey(@"sub\deep"))
             {
                 sub.SetValue("a", "1");
                 key.SetValue("top", "x");

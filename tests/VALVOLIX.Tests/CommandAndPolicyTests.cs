@@ -59,6 +59,10 @@ namespace VALVOLIX.Tests
             var output = new CmdExecutor().Run("echo one && echo two");
             Assert.StartsWith("one\ntwo", output.Replace("\r", string.Empty));
             Assert.DoesNotContain("cmd /c", output);
+
+            var started = DateTime.Now;
+            Assert.Equal("start", new CmdExecutor { Timeout = 1 }.RunAsync("echo start && sleep 5"));
+            Assert.True(DateTime.Now - started < TimeSpan.FromSeconds(4));
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using VALVOLIX.Analyzer.DataContracts;
 using NLog;
@@ -30,11 +31,11 @@ namespace VALVOLIX.Analyzer.Parsers.Implementations
 
                 // Variables are replaced as plain text across the whole file, and the text is
                 // parsed again so rules see the substituted values. For example, a var named X
-                // with value 10 turns every "$X" into "10".
+                // with value 10 turns every "$X" into "10", but not the start of "$XY".
                 foreach (XElement variable in XElement.Parse(group).Elements("var"))
                 {
                     string var_name = GetAttributeValue(variable, "name");
-                    group = group.Replace("$" + var_name, variable.Value);
+                    group = Regex.Replace(group, Regex.Escape("$" + var_name) + @"(?!\w)", x => variable.Value);
                 }
                 // Only rule elements directly inside a group are read. Each one receives the
                 // group's name attribute.
@@ -129,15 +130,15 @@ namespace VALVOLIX.Analyzer.Parsers.Implementations
         /// Rules are taken in file order, so a parent is found only if it came earlier. A rule
         /// whose if_sid and if_matched_sid match nothing already arranged stays at the top level.
         /// Ids are looked up at any depth, and a rule can be attached under several parents in both
-        /// child lists.
+        /// child lists, once under each parent.
         /// </summary>
         private IList<RuleInfo> ArrangeRules(IEnumerable<RuleInfo> rules)
         {
             List<RuleInfo> arranged = new List<RuleInfo>();
             foreach (RuleInfo ri in rules)
             {
-                var sigChild = GetSigIds(ri.IfSid).SelectMany(x => GetFromHierarchy(arranged, x)).ToList();
-                var matchChild = GetSigIds(ri.IfMatchedSid).SelectMany(x => GetFromHierarchy(arranged, x)).ToList();
+                var sigChild = GetSigIds(ri.IfSid).SelectMany(x => GetFromHierarchy(arranged, x)).Distinct().ToList();
+                var matchChild = GetSigIds(ri.IfMatchedSid).SelectMany(x => GetFromHierarchy(arranged, x)).Distinct().ToList();
                 if (sigChild.Count == 0 && matchChild.Count == 0)
                 {
                     arranged.Add(ri);
@@ -214,37 +215,38 @@ namespace VALVOLIX.Analyzer.Parsers.Implementations
         }
 
         /// <summary>
-        /// Each child element that is present sets its flag. The ignore attribute is parsed as a
-        /// period only when no flag was set.
+        /// Each field named in the comma-separated ignore attribute sets its flag. The attribute is
+        /// parsed as a period only when no flag was set.
         /// </summary>
         private FtsValues ParseIgnores(XElement element, out int ignorePeriod)
         {
+            List<string> ignores = GetAttributeValue(element, "ignore").Split(',').Select(x => x.Trim()).ToList();
             FtsValues result = FtsValues.FTS_NO;
-            if (ElementPresent(element, "user"))
+            if (ignores.Contains("user"))
             {
                 result = result | FtsValues.FTS_DSTUSER;
             }
-            if (ElementPresent(element, "srcip"))
+            if (ignores.Contains("srcip"))
             {
                 result = result | FtsValues.FTS_SRCIP;
             }
-            if (ElementPresent(element, "dstip"))
+            if (ignores.Contains("dstip"))
             {
                 result = result | FtsValues.FTS_DSTIP;
             }
-            if (ElementPresent(element, "id"))
+            if (ignores.Contains("id"))
             {
                 result = result | FtsValues.FTS_ID;
             }
-            if (ElementPresent(element, "location"))
+            if (ignores.Contains("location"))
             {
                 result = result | FtsValues.FTS_LOCATION;
             }
-            if (ElementPresent(element, "data"))
+            if (ignores.Contains("data"))
             {
                 result = result | FtsValues.FTS_DATA;
             }
-            if (ElementPresent(element, "name"))
+            if (ignores.Contains("name"))
             {
                 result = result | FtsValues.FTS_NAME;
             }

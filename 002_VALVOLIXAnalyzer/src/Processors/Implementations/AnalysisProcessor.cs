@@ -106,8 +106,8 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
 
             string strValue = match.Value.Substring(1, match.Value.Length - 2);
             // Log is overwritten before parsing. It skips the bracket and one following character,
-            // taken as the separator.
-            lf.Log = lf.FullLog.Substring((match.Value.Length + 1));
+            // taken as the separator; a tag alone leaves an empty Log.
+            lf.Log = lf.FullLog.Substring(Math.Min(match.Value.Length + 1, lf.FullLog.Length));
 
             int split = strValue.IndexOf(':');
 

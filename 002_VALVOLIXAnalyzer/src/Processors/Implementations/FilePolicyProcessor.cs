@@ -57,7 +57,7 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
                 }
 
                 // Поиск измененных политик.
-                var modifyNewAudit = newPolicy.Where(x => oldPolicy.Any(y => !AuditPolicyHelper.IsEquals(x, y))).ToList();
+                var modifyNewAudit = newPolicy.Where(x => oldPolicy.Any(y => y.ControledPath == x.ControledPath && !AuditPolicyHelper.IsEquals(x, y))).ToList();
 
                 // Отсуствуют измененные политики.
                 if (modifyNewAudit.Count == 0)
@@ -169,7 +169,7 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
                 return;
             }
 
-            var sec = Directory.GetAccessControl(fileSystemAudit.ControledPath);
+            var sec = Directory.GetAccessControl(fileSystemAudit.ControledPath, AccessControlSections.Audit);
 
             // Only items with Succeed set are used, and the rule below audits success only. Denied
             // is ignored for folders.
@@ -240,7 +240,7 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
                 return;
             }
 
-            var sec = Directory.GetAccessControl(item.ControledPath);
+            var sec = Directory.GetAccessControl(item.ControledPath, AccessControlSections.Audit);
             // Removes every explicit audit rule for Everyone, whatever its rights, inheritance or
             // flags.
             sec.PurgeAuditRules(everyone);

@@ -323,12 +323,12 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
 
                    mode == RegistryAuditApplianceMode.OnlyThisDirectory &&
                    (!allRegistryAuditRule.InheritanceFlags.HasFlag(InheritanceFlags.ObjectInherit) ||
-                    !allRegistryAuditRule.PropagationFlags.HasFlag(PropagationFlags.None))
+                    allRegistryAuditRule.PropagationFlags != PropagationFlags.None)
                    ||
 
                    mode == RegistryAuditApplianceMode.IncludeSubdirectories &&
                    (!allRegistryAuditRule.InheritanceFlags.HasFlag(InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit) ||
-                    !allRegistryAuditRule.PropagationFlags.HasFlag(PropagationFlags.None));
+                    allRegistryAuditRule.PropagationFlags != PropagationFlags.None);
         }
 
         private bool IsRegistryChanged(AuditPolicyInfo currentSettings)

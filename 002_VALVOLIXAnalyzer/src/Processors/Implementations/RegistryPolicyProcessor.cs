@@ -29,13 +29,12 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
             var registryKey = RegistryHelper.GetKey(registryAudit.ControledPath);
             if(registryKey == null)
                return;
-            RegistrySecurity oldRegistrySecurity = new RegistrySecurity();
+            RegistrySecurity oldRegistrySecurity = registryKey.GetAccessControl(AccessControlSections.Audit);
             var newRegistryRights = this.GetRegistryRights(registryAudit.Items.Where(x => x.Succeed).ToList());
             if (!newRegistryRights.HasValue)
                return;
             var tuple = this.GetFlags(registryAudit.ApplianceMode);
-            // The security object written holds only this single Success audit rule for Everyone.
-            // It starts from a new RegistrySecurity, not the key's current one.
+            // The Success audit rule for Everyone is added to the key's current audit rules.
             oldRegistrySecurity.AddAuditRule(new RegistryAuditRule(everyone, newRegistryRights.Value, tuple.Item1, tuple.Item2, AuditFlags.Success));
             this.SetAccessControlToKey(registryKey, oldRegistrySecurity);
             foreach (var exceptionPath in registryAudit.ExceptionPaths)
@@ -90,9 +89,8 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
             var registryKey = RegistryHelper.GetKey(item.ControledPath);
             if (registryKey == null)
                return;
-            RegistrySecurity oldRegistrySecurity = new RegistrySecurity();
-            // Writes a fresh security object whose only content is the purge of Everyone audit
-            // rules.
+            RegistrySecurity oldRegistrySecurity = registryKey.GetAccessControl(AccessControlSections.Audit);
+            // Purges the Everyone audit rules from the key's current ones; the others stay.
             oldRegistrySecurity.PurgeAuditRules(everyone);
             this.SetAccessControlToKey(registryKey, oldRegistrySecurity);
          }
@@ -127,9 +125,9 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
             {
                this.AddRule(registryAuditForAdd, everyone);
             }
-            // A new entry counts as modified when IsEquals fails against at least one old entry.
-            // Its old entries with the same path are purged, then it is re-added.
-            var modifyNewAudit = newPolicy.Where(x => oldPolicy.Any(y => !AuditPolicyHelper.IsEquals(x, y))).ToList();
+            // A new entry counts as modified when IsEquals fails against an old entry with the same
+            // path. Its old entries with the same path are purged, then it is re-added.
+            var modifyNewAudit = newPolicy.Where(x => oldPolicy.Any(y => y.ControledPath == x.ControledPath && !AuditPolicyHelper.IsEquals(x, y))).ToList();
             if (modifyNewAudit.Count == 0)
                return;
             foreach (var oldItem in oldPolicy.Where(x => modifyNewAudit.Any(y => y.ControledPath == x.ControledPath)).ToList())

@@ -219,7 +219,7 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
                 }
                 Directory.CreateDirectory(folderPath);
                 ZipHelper.Unpack(rulePackData, folderPath);
-                return RuleSetProcessor.LoadRuleSet(organizationId, folderPath, saveSourcesInMemory, true);
+                return RuleSetProcessor.LoadRuleSet(organizationId, folderPath, saveSourcesInMemory, parseRules);
             }
             catch (Exception e)
             {

@@ -66,11 +66,13 @@ namespace VALVOLIX.Analyzer.Agent.Command.Implementations
                 StreamReader sr = RunCmdCommand(commandViaCmd);
                 var aout = string.Empty;
                 DateTime start = DateTime.Now;
-                // Stops at end of output or after Timeout seconds, checked before each line is
-                // read.
-                while (!sr.EndOfStream && (DateTime.Now - start).TotalSeconds < Timeout)
+                // Stops at end of output or after Timeout seconds, also while a line is still
+                // awaited.
+                var line = sr.ReadLineAsync();
+                while (line.Wait(TimeSpan.FromSeconds(Math.Max(0, Timeout - (DateTime.Now - start).TotalSeconds))) && line.Result != null)
                 {
-                    aout += sr.ReadLine() + Environment.NewLine;
+                    aout += line.Result + Environment.NewLine;
+                    line = sr.ReadLineAsync();
                 }
 
                 int cmdIndex = aout.IndexOf(commandViaCmd, StringComparison.Ordinal);
