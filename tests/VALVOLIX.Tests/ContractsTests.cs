@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization;
 using VALVOLIX.Contracts.Agent;
+using VALVOLIX.Contracts.DataContracts;
+using VALVOLIX.Contracts.DataContracts.IdsMc;
 using VALVOLIX.Contracts.DataContracts.Licensing;
 using VALVOLIX.Contracts.Enums;
 using VALVOLIX.Contracts.Extensions;
@@ -20,11 +24,33 @@ namespace VALVOLIX.Tests
             selfReport.AgentWatcherStateChange("  ");
             selfReport.AgentWatcherStateChange("restored");
             Assert.Equal(new[] { "version", "restored" }, selfReport.Get());
+            Assert.Equal(new[] { "version", "restored" }, selfReport.Get());
 
             selfReport.Reset(DateTime.Now.AddMinutes(-1));
             Assert.NotNull(selfReport.Get());
             selfReport.Reset(DateTime.Now.AddMinutes(1));
             Assert.Null(selfReport.Get());
+        }
+    }
+
+    public class DataContractTests
+    {
+        private static T RoundTrip<T>(T value)
+        {
+            var serializer = new DataContractSerializer(typeof(T));
+            using (var stream = new MemoryStream())
+            {
+                serializer.WriteObject(stream, value);
+                stream.Position = 0;
+                return (T)serializer.ReadObject(stream);
+            }
+        }
+
+        [Fact]
+        public void HostActivityAndFileDataReachTheOtherSide()
+        {
+            Assert.True(RoundTrip(new HostInfo { IsActive = true }).IsActive);
+            Assert.Equal(new byte[] { 1, 2, 3 }, RoundTrip(new WriteToFileRequest { FileName = "a", Data = new byte[] { 1, 2, 3 } }).Data);
         }
     }
 

@@ -32,8 +32,8 @@ namespace VALVOLIX.Contracts.Agent
         }
 
         /// <summary>
-        /// Returns null when nothing is new. Otherwise appends every buffered message to the stored
-        /// report and returns that same list, not a copy.
+        /// Returns null when nothing is new. Otherwise returns a new list of the stored report
+        /// followed by every buffered message; the stored report is left as it is.
         /// </summary>
         public List<string> Get()
         {
@@ -41,9 +41,7 @@ namespace VALVOLIX.Contracts.Agent
 
             lock (locker)
             {
-                if (report == null) report = new List<string>();
-                report.AddRange(from x in agentWatcherEvents select x.Item2);
-                return report;
+                return (report ?? new List<string>()).Concat(from x in agentWatcherEvents select x.Item2).ToList();
             }
         }
 
@@ -61,7 +59,7 @@ namespace VALVOLIX.Contracts.Agent
         }
 
         /// <summary>
-        /// Stores the caller's list itself, so later Get calls append into it.
+        /// Stores the caller's list itself.
         /// </summary>
         public void Set(List<string> reports)
         {

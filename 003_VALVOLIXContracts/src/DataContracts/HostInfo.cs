@@ -43,6 +43,7 @@ namespace VALVOLIX.Contracts.DataContracts
 		/// <summary>
 		/// Gets (sets) a <see cref="System.Boolean"/> value indicating whether the host is limited agent work.
 		/// </summary>
+		[DataMember]
 		public bool IsActive { get; set; }
 
 		/// <summary>

@@ -22,7 +22,7 @@ namespace VALVOLIX.Contracts.DataContracts
         [MinSig(1)]
         [MaxSig(99999)]
         [ContractResourcesLocalizedDescription("LocalAgentRules_MonitoringMethod")]
-        [Category("RegeditControl")]
+        [Category("LocalAgentRules")]
         LocalAgentRules = 1,
 
         #endregion

@@ -124,7 +124,7 @@ namespace VALVOLIX.Contracts.DataContracts
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return new { this.DataType, this.Filter, this.Order, this.ParentDataType, this.StartIndex, this.PageSize }.GetHashCode();
 		}
 
 		/// <summary>

@@ -22,7 +22,7 @@ namespace VALVOLIX.Contracts.DataContracts
         [XmlElement("Date")]
         public string CreationDateValue
         {
-            get { return CreationDate.ToString(DateTimeFormat); }
+            get { return CreationDate.ToString(DateTimeFormat, CultureInfo.InvariantCulture); }
             // A Date in any other layout throws and fails the load; no time zone or kind is kept.
             set { CreationDate = DateTime.ParseExact(value, DateTimeFormat, CultureInfo.InvariantCulture); }
         }

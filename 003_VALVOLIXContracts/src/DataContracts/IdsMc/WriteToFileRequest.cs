@@ -3,8 +3,7 @@ using System.Runtime.Serialization;
 namespace VALVOLIX.Contracts.DataContracts.IdsMc
 {
     /// <summary>
-    /// One write at Offset into a file. Data has no DataMember attribute, so the data contract
-    /// serializer leaves it out of the message.
+    /// One write at Offset into a file.
     /// </summary>
     [DataContract]
     public class WriteToFileRequest
@@ -12,6 +11,7 @@ namespace VALVOLIX.Contracts.DataContracts.IdsMc
         /// <summary>
         /// Данные для записи в файл
         /// </summary>
+        [DataMember(Name = "data")]
         public byte[] Data { get; set; }
 
         /// <summary>
