@@ -240,7 +240,7 @@ namespace VALVOLIX.Analyzer.DataContracts
             }
 
             // Each element is shown by its pattern text, and the texts are joined with ", ".
-            AddNullable(sb, name, value.Select(x => x.Regex.ToString()).ToList());
+            AddNullable(sb, name, value.Select(x => x.Regex?.ToString()).ToList());
         }
     }
 }

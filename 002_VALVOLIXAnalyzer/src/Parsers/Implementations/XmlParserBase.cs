@@ -195,8 +195,8 @@ namespace VALVOLIX.Analyzer.Parsers.Implementations
         protected string GetSingleElementValue(XElement element, string name)
         {
             List<XElement> elements = element.Elements(name).ToList();
-            // No element and more than one element both return null; only the duplicate case is
-            // logged.
+            // No element returns null. More than one is logged and the first one's value is
+            // returned.
             if (elements.Count == 0)
             {
                 return null;
@@ -204,7 +204,6 @@ namespace VALVOLIX.Analyzer.Parsers.Implementations
             if (elements.Count > 1)
             {
                 log.Error("To many elements '{0}'.", name);
-                return null;
             }
             return elements.First().Value;
         }

@@ -87,10 +87,12 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
                 try
                 {
                     // This is written once per item, so the last item's Succeed decides whether
-                    // process creation events include the command line. If the key is absent,
-                    // GetKey returns null and the call fails into the catch below.
-                    GetKey("HKLM\\Software\\Microsoft\\Windows\\CurrentVersion\\Policies\\System\\Audit\\")
-                            .SetValue("ProcessCreationIncludeCmdLine_Enabled", item.Succeed ? 1 : 0);
+                    // process creation events include the command line. GetKey creates the key
+                    // when it is absent.
+                    using (var key = GetKey("HKLM\\Software\\Microsoft\\Windows\\CurrentVersion\\Policies\\System\\Audit\\"))
+                    {
+                        key.SetValue("ProcessCreationIncludeCmdLine_Enabled", item.Succeed ? 1 : 0);
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -140,10 +142,12 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
                 // Using the 64-bit view on a 64-bit OS keeps a 32-bit process from being
                 // redirected to WOW6432Node.
                 var regView = Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32;
-                var registryKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, regView);
-                // Key names are case-insensitive, so upper-casing the path is harmless. The key is
-                // opened writable, and OpenSubKey returns null if it does not exist.
-                return registryKey.OpenSubKey(path.ToUpper().Replace(@"HKLM\", string.Empty), true);
+                using (var registryKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, regView))
+                {
+                    // Key names are case-insensitive, so upper-casing the path is harmless. The
+                    // key is opened writable, and created if it does not exist.
+                    return registryKey.CreateSubKey(path.ToUpper().Replace(@"HKLM\", string.Empty));
+                }
             }
 
             // Paths under any hive other than HKLM give null.

@@ -27,8 +27,8 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
 			new Regex(@"(Mon|Tue|Wed|Thu|Fri|Sat|Sun) [ADFJMNOS][aceopu][bcglnprtvy] [0-9]{1,2} [0-9]{1,2}:[0-9]{1,2}:[0-9]{1,2} [0-9]{4}", RegexOptions.Compiled);
 
 		/// <summary>
-		/// Returns true whenever the dotted date pattern is found, even if TryParse rejects it; Log
-		/// and Date then stay as they were. TryParse uses the current culture.
+		/// Returns true when the dotted date pattern is found and TryParse takes it; otherwise Log
+		/// and Date stay as they were. TryParse uses the current culture.
 		/// </summary>
 		public static bool CheckRussianEventLog(string msg, EventInfo lf)
 		{
@@ -40,9 +40,8 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
 				{
 					lf.Log = msg.Substring(match.Index + match.Value.Length);
 					lf.Date = resultDateTime;
+					return true;
 				}
-
-				return true;
 			}
 
 			return false;

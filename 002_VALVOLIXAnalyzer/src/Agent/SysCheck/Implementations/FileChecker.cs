@@ -61,6 +61,8 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
                 return;
             }
             watcher.EnableRaisingEvents = false;
+            watcher.Dispose();
+            watcher = null;
         }
 
         #endregion
@@ -81,6 +83,7 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
             {
                 // With Exclude set, every file is watched and the mask is applied in the handlers
                 // instead.
+                watcher?.Dispose();
                 watcher = new IoFileSystemWatcher
                               {
                                   Path = info.Path,

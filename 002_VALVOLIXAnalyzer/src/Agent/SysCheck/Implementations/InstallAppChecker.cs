@@ -112,11 +112,13 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
                 // search in: CurrentVersionuninstall
                 foreach (var subkeyName in key.GetSubKeyNames())
                 {
-                    var subkey = key.OpenSubKey(subkeyName);
-                    // A subkey can disappear between listing and opening.
-                    if (subkey == null) continue;
-                    var apps = GetAppInfo(subkey, subkeyName);
-                    lstResults.Add(apps);
+                    using (var subkey = key.OpenSubKey(subkeyName))
+                    {
+                        // A subkey can disappear between listing and opening.
+                        if (subkey == null) continue;
+                        var apps = GetAppInfo(subkey, subkeyName);
+                        lstResults.Add(apps);
+                    }
                 }
             }
 

@@ -142,7 +142,8 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
             {
                 using (RegistryKey subkey = root.OpenSubKey(subkeyname))
                 {
-                    Read(subkey);
+                    // A subkey can disappear between listing and opening.
+                    if (subkey != null) Read(subkey);
                 }
             }
 
@@ -161,7 +162,7 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
             // Nothing has been appended since the last flush.
             if (iterator == 0) return;
 
-            byte[] stepBytes = Encoding.ASCII.GetBytes(stringbuilder.ToString());
+            byte[] stepBytes = Encoding.UTF8.GetBytes(stringbuilder.ToString());
             var newHash = new byte[stepHash.Length + 16];
             Array.Copy(stepHash, newHash, stepHash.Length);
             Array.Copy(md5.ComputeHash(stepBytes), 0, newHash, stepHash.Length, 16);
