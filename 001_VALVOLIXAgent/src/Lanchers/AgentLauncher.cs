@@ -2,7 +2,6 @@ namespace VALVOLIX.Agent.Lanchers
 {
     using System;
     using System.Collections.Generic;
-    using System.ComponentModel;
     using System.Linq;
     using System.ServiceProcess;
 
@@ -88,7 +87,7 @@ namespace VALVOLIX.Agent.Lanchers
             // already calls it on a thread of its own), so a failure in DoStart returns false.
             try
             {
-                this.DoStart(this, new DoWorkEventArgs(null));
+                this.DoStart();
                 return true;
             }
             catch (Exception ex)
@@ -112,9 +111,7 @@ namespace VALVOLIX.Agent.Lanchers
         /// <summary>
         /// The do start.
         /// </summary>
-        /// <param name="sender"> The sender. </param>
-        /// <param name="args"> The args. </param>
-        private void DoStart(object sender, DoWorkEventArgs args)
+        private void DoStart()
         {
             // The container must be built before any Resolve or BuildUp call below.
             new AgentBuilder().Build();

@@ -335,15 +335,16 @@ namespace VALVOLIX.Agent.Statistics
                 log.Warn("Количество записей превышает допустимый предел. Событие {0} будет отброшено.", rule.SigID);
                 return;
             }
-            // Null characters become spaces before the text is matched and stored.
-            sourceLog = sourceLog.Replace("\0", " ");
+            // Null characters become spaces, and the text is trimmed, before it is matched and
+            // stored.
+            sourceLog = sourceLog.Replace("\0", " ").Trim();
             // Identical text reuses the existing log id, so several alerts can reference one
             // entry.
-            LogItem logItem = logsCache.Where(x => x.Value.Log == sourceLog.Trim()).Select(x => x.Value).FirstOrDefault();
+            LogItem logItem = logsCache.Where(x => x.Value.Log == sourceLog).Select(x => x.Value).FirstOrDefault();
             if (logItem == null)
             {
                 int id = GetNewLogId();
-                logItem = new LogItem { Id = id, Log = sourceLog.Trim() };
+                logItem = new LogItem { Id = id, Log = sourceLog };
                 logsCache.Add(id, logItem);
             }
             AlertData cachedAlert;

@@ -41,16 +41,11 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
 
         protected override bool DoWork()
         {
-            var res = this.checker.GetProcess();
-            if (res == null || res.Count == 0)
-            {
-                return false;
-            }
             var info = this.RuleSetProcessorFacade.GetProcessesChangerSettings();
             // As in the file checks, an empty mask keeps every process; otherwise the matching
             // processes are kept, or dropped when Exclude is set.
-            res = res.Where(x => string.IsNullOrEmpty(info.Mask) || this.MaskRegex.IsMatch(x) != info.Exclude).ToList();
-            if (res.Count == 0)
+            var res = this.checker.GetProcess()?.Where(x => string.IsNullOrEmpty(info.Mask) || this.MaskRegex.IsMatch(x) != info.Exclude).ToList();
+            if (res == null || res.Count == 0)
             {
                 return false;
             }
