@@ -30,7 +30,6 @@ namespace VALVOLIX.Agent.Helpers
         {
             try
             {
-                var keyPath = LogonUiPath;
                 // The native view is chosen explicitly, so a 32-bit process on a 64-bit OS reads
                 // the 64-bit HKLM\SOFTWARE and not its redirected copy.
                 var registryView = Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32;
@@ -39,7 +38,7 @@ namespace VALVOLIX.Agent.Helpers
                 {
                     // If the key is missing, OpenSubKey returns null and GetValue then throws.
                     // That case lands in the catch below.
-                    using (var authKey = localMachineKey.OpenSubKey(keyPath))
+                    using (var authKey = localMachineKey.OpenSubKey(LogonUiPath))
                     {
                         var value = authKey.GetValue(LastLoggedOnUserKeyName);
                         return value == null

@@ -198,7 +198,7 @@ namespace VALVOLIX.Agent.Statistics
 
         private AlertData Clone(AlertData alertData)
         {
-            string xml;
+            string json;
             using (var stream = new MemoryStream())
             {
                 alertDataSerializer.WriteObject(stream, alertData);
@@ -206,7 +206,7 @@ namespace VALVOLIX.Agent.Statistics
                 stream.Position = 0;
                 using (var streamReader = new StreamReader(stream))
                 {
-                    xml = streamReader.ReadToEnd();
+                    json = streamReader.ReadToEnd();
                 }
             }
 
@@ -214,7 +214,7 @@ namespace VALVOLIX.Agent.Statistics
             {
                 using (var streamWriter = new StreamWriter(stream))
                 {
-                    streamWriter.Write(xml);
+                    streamWriter.Write(json);
                     // Flush pushes the written text into the stream before it is rewound and read
                     // back.
                     streamWriter.Flush();

@@ -22,16 +22,16 @@ namespace VALVOLIX.Agent.Threads
         public IKavEventLogWatcher KavEventLogWatcher { get; set; }
         
         private DpiSubsystemNotifySubscriber.Client dpiClient;
-        private readonly Logger Log = LogManager.GetLogger(typeof (ClientPlusClient).ToString());
+        private readonly Logger log = LogManager.GetLogger(typeof (ClientPlusClient).ToString());
         
         [Dependency]
         public ISettingsProvider SettingsProvider { get; set; }
 
-        private TTransport Transport;
+        private TTransport transport;
 
         public Tuple<int, int, int, int> GetMessage(string message)
         {
-            Log.Debug(message);
+            log.Debug(message);
             try
             {
                 // Everything after the first '}' is read as "source -> destination". A message
@@ -79,7 +79,7 @@ namespace VALVOLIX.Agent.Threads
             }
             catch (Exception ex)
             {
-                Log.Error(ex);
+                log.Error(ex);
                 return null;
             }
         }
@@ -96,11 +96,11 @@ namespace VALVOLIX.Agent.Threads
             {
                 // Connects lazily and ignores Connect's result. If the connection fails, the
                 // client call throws, and the catch closes the transport.
-                if (Transport == null || !Transport.IsOpen)
+                if (transport == null || !transport.IsOpen)
                 {
                     Connect();
                 }
-                Log.Info("Отправка данных на VPN Client.");
+                log.Info("Отправка данных на VPN Client.");
                 Tuple<int, int, int, int> message = GetMessage(netEvent.Details);
                 if (message != null)
                 {
@@ -110,16 +110,16 @@ namespace VALVOLIX.Agent.Threads
             }
             catch (Exception ex)
             {
-                Log.Error(ex);
+                log.Error(ex);
                 try
                 {
-                    // Closing makes IsOpen false, so the next call reconnects. If Transport is
+                    // Closing makes IsOpen false, so the next call reconnects. If transport is
                     // null, the exception is caught and logged below.
-                    Transport.Close();
+                    transport.Close();
                 }
                 catch (Exception exc)
                 {
-                    Log.Error(exc);
+                    log.Error(exc);
                 }
             }
         }
@@ -128,21 +128,21 @@ namespace VALVOLIX.Agent.Threads
         {
             try
             {
-                Log.Info("Осуществляется соединение с ViPNet Client.");
+                log.Info("Осуществляется соединение с ViPNet Client.");
                 // Both clients share one framed binary protocol. "DpiSubsystem" and
                 // "AntivirusWatcher" must match the service names registered on the pipe server.
-                var np = new TNamedPipeClientTransport("itcs-iplirctrl-valvolix-notify-subscriber-transport");
-                Transport = new TFramedTransport(np);
-                var tb = new TBinaryProtocol(Transport);
-                var tmDpi = new TMultiplexedProtocol(tb, "DpiSubsystem");
-                var tmAntivirus = new TMultiplexedProtocol(tb, "AntivirusWatcher");
-                dpiClient = new DpiSubsystemNotifySubscriber.Client(tmDpi);
-                antivirusClient = new AntivirusWatcherNotifySubscriber.Client(tmAntivirus);
-                Transport.Open();
+                var pipeTransport = new TNamedPipeClientTransport("itcs-iplirctrl-valvolix-notify-subscriber-transport");
+                transport = new TFramedTransport(pipeTransport);
+                var protocol = new TBinaryProtocol(transport);
+                var dpiProtocol = new TMultiplexedProtocol(protocol, "DpiSubsystem");
+                var antivirusProtocol = new TMultiplexedProtocol(protocol, "AntivirusWatcher");
+                dpiClient = new DpiSubsystemNotifySubscriber.Client(dpiProtocol);
+                antivirusClient = new AntivirusWatcherNotifySubscriber.Client(antivirusProtocol);
+                transport.Open();
             }
             catch (Exception ex)
             {
-                Log.Error(ex);
+                log.Error(ex);
                 return false;
             }
 
@@ -159,7 +159,7 @@ namespace VALVOLIX.Agent.Threads
             }
             catch (Exception ex)
             {
-                Log.Error(ex);
+                log.Error(ex);
                 return 0;
             }
         }
@@ -168,23 +168,23 @@ namespace VALVOLIX.Agent.Threads
         {
             try
             {
-                if (Transport == null || !Transport.IsOpen)
+                if (transport == null || !transport.IsOpen)
                 {
                     Connect();
                 }
-                Log.Info("Оправление сообщения о событии антивируса.");
+                log.Info("Оправление сообщения о событии антивируса.");
                 antivirusClient.AntivirusStateChanged(AntivirusState.Alarm);
             }
             catch (Exception ex)
             {
-                Log.Error(ex);
+                log.Error(ex);
                 try
                 {
-                    Transport.Close();
+                    transport.Close();
                 }
                 catch (Exception exc)
                 {
-                    Log.Error(exc);
+                    log.Error(exc);
                 }
             }
         }

@@ -23,7 +23,7 @@ namespace VALVOLIX.Agent.Threads
         [Dependency]
         public IStatisticsAggregator StatisticsAggregator { get; set; }
 
-        private readonly int cicleCount = 30;
+        private readonly int cycleCount = 30;
         private readonly int delay = 2;
         private readonly Logger log = LogManager.GetLogger(typeof (FileHashMakerThread).ToString());
 
@@ -47,10 +47,10 @@ namespace VALVOLIX.Agent.Threads
             }
             var hash = "none";
 
-            // Once the attempt count exceeds cicleCount (30), the file is reported with hash
+            // Once the attempt count exceeds cycleCount (30), the file is reported with hash
             // "none" instead of being retried again. At 2 s per retry, this takes roughly a
             // minute.
-            if (item.Item4 <= cicleCount)
+            if (item.Item4 <= cycleCount)
             {
                 try
                 {

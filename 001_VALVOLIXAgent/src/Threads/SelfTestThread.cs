@@ -79,9 +79,9 @@ namespace VALVOLIX.Agent.Threads
                 strings.Add(Resources.AgentWorksAsPartOfClientPlus_Text);
             }
 
-            bool netRulesEnabled = false;
+            bool netRulesMissing = false;
 
-            // netRulesEnabled is set only when the rule file is absent. It then forces restricted
+            // netRulesMissing is set only when the rule file is absent. It then forces restricted
             // mode.
             if (File.Exists(SettingsProvider.NetRuleServiceFilePath))
             {
@@ -96,7 +96,7 @@ namespace VALVOLIX.Agent.Threads
             else
             {
                 strings.Add(Resources.NoneSensorNetRules_Text);
-                netRulesEnabled = true;
+                netRulesMissing = true;
             }
 
             var ruleSetVersion = string.Format(Resources.RuleSetVersion_Text, SettingsProvider.RuleSetVersion);
@@ -104,7 +104,7 @@ namespace VALVOLIX.Agent.Threads
 
             // Restricted if the net rule file is missing, the sensor service is stopped or
             // missing, or the watcher is stopped or missing.
-            var restrictedLevel = (netRulesEnabled || limitedNetAgentMode || restricted)
+            var restrictedLevel = (netRulesMissing || limitedNetAgentMode || restricted)
                                       ? Resources.SensorRestrictedMode_Text
                                       : Resources.SensorFullMode_Text;
 
@@ -144,9 +144,9 @@ namespace VALVOLIX.Agent.Threads
             return null;
         }
 
-        private string GetServiceStatus(string seviceName, out bool limitedMode, string serviceIsRunningText, string serviceIsStoppedText, string serviceIsNotFoundText)
+        private string GetServiceStatus(string serviceName, out bool limitedMode, string serviceIsRunningText, string serviceIsStoppedText, string serviceIsNotFoundText)
         {
-            var status = ServiceInstaller.GetServiceStatus(seviceName);
+            var status = ServiceInstaller.GetServiceStatus(serviceName);
             limitedMode = false;
             
             // Pending and paused states return null and leave limitedMode false. Such a service

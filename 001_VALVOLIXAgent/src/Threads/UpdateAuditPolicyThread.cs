@@ -31,12 +31,12 @@ namespace VALVOLIX.Agent.Threads
 
         protected override bool DoWork()
         {
-            ApplyPoliciesIfNeccessary();
+            ApplyPoliciesIfNecessary();
             Stop();
             return false;
         }
 
-        private void ApplyPoliciesIfNeccessary()
+        private void ApplyPoliciesIfNecessary()
         {
             var newAuditPolicy = SettingsProvider.AuditPolicy;
 

@@ -47,7 +47,7 @@ namespace VALVOLIX.Agent.Communications.Implementations
         /// <summary>
         /// Конфигурация полученна.
         /// </summary>
-        private volatile bool processConfig;
+        private volatile bool processingConfig;
 
         /// <summary>
         /// Время запуска.
@@ -317,14 +317,14 @@ namespace VALVOLIX.Agent.Communications.Implementations
             var current = SettingsProvider.AuditPolicy;
             // Policies are compared by their XML serialization. An unchanged policy is neither
             // logged nor applied again.
-            var currentSerial = XmlTools.Serialize(auditPolicy, false, null);
-            if (current != null && XmlTools.Serialize(current, false, null) == currentSerial)
+            var newSerial = XmlTools.Serialize(auditPolicy, false, null);
+            if (current != null && XmlTools.Serialize(current, false, null) == newSerial)
             {
                 log.Debug("Audit policy not changed.");
                 return;
             }
 
-            log.Info(string.Format("New audit policy: {0}.", currentSerial));
+            log.Info(string.Format("New audit policy: {0}.", newSerial));
             try
             {
                 // The processor gets both the old policy and the new one. If it throws, the stored
@@ -359,7 +359,7 @@ namespace VALVOLIX.Agent.Communications.Implementations
 
             // A leading byte of 6 marks a server text message. The rest of the bytes are decoded
             // with DataEncoding and logged.
-            if (response[0] == 6)
+            if (response[0] == (byte)HostMessageTypes.Error)
             {
                 string text = EncodingConstants.DataEncoding.GetString(response.Skip(1).ToArray());
                 log.Warn(text);
@@ -476,12 +476,12 @@ namespace VALVOLIX.Agent.Communications.Implementations
         {
             // A config that arrives while another one is being processed is skipped, not queued.
             // The caller gets false.
-            if (this.processConfig)
+            if (this.processingConfig)
             {
                 return false;
             }
 
-            this.processConfig = true;
+            this.processingConfig = true;
 
             try
             {
@@ -489,7 +489,7 @@ namespace VALVOLIX.Agent.Communications.Implementations
             }
             finally
             {
-                this.processConfig = false;
+                this.processingConfig = false;
             }
         }
 

@@ -35,7 +35,7 @@ namespace VALVOLIX.Agent.Plus.Implementations
     {
         private readonly Logger log = LogManager.GetLogger(typeof(ClientPlusServer).ToString());
 
-        private TServer Server;
+        private TServer server;
 
         [Dependency]
         public ISettingsProvider SettingsProvider { get; set; }
@@ -50,7 +50,7 @@ namespace VALVOLIX.Agent.Plus.Implementations
             try
             {
                 log.Info("Stop the Server...");
-                Server.Stop();
+                server.Stop();
             }
             catch (System.Exception e)
             {
@@ -86,24 +86,24 @@ namespace VALVOLIX.Agent.Plus.Implementations
                 multiplexedProcessor.RegisterProcessor("AntivirusWatcher", processorAV);
 
                 // Strict read and write, so both sides send and expect the version header.
-                TProtocolFactory factory_proto = new TBinaryProtocol.Factory(true, true);
+                TProtocolFactory protocolFactory = new TBinaryProtocol.Factory(true, true);
 
-                SecurePipeFactory factory_http = new SecurePipeFactory();
+                SecurePipeFactory pipeFactory = new SecurePipeFactory();
                 // Only the LocalSystem account is granted read/write access to the pipe.
                 var systemRule = new PipeAccessRule(
                     new SecurityIdentifier(
                         WellKnownSidType.LocalSystemSid,
                         null), PipeAccessRights.ReadWrite, AccessControlType.Allow);
-                factory_http.AddRule(systemRule);
+                pipeFactory.AddRule(systemRule);
 
-                TServerTransport factory_tran = new SecurePipeServer("veldeto-valvolix-iplirctrl-transport", factory_http);
+                TServerTransport serverTransport = new SecurePipeServer("veldeto-valvolix-iplirctrl-transport", pipeFactory);
                 // Clients must also use framed transport, or messages will not parse.
-                Thrift.Transport.TTransportFactory factory_trans = new TFramedTransport.Factory();
+                TTransportFactory transportFactory = new TFramedTransport.Factory();
 
-                Server = new TSimpleServer(multiplexedProcessor, factory_tran, factory_trans, factory_proto);
+                server = new TSimpleServer(multiplexedProcessor, serverTransport, transportFactory, protocolFactory);
 
                 log.Info("Starting the VipNet Client Server...");
-                Server.Serve();
+                server.Serve();
             }
             catch (System.Exception exc)
             {

@@ -46,7 +46,7 @@ namespace VALVOLIX.Agent.Plus.Implementations
 
         private readonly Logger log = LogManager.GetLogger(typeof(ClientRuleSetProcessor).ToString());
 
-        private readonly List<Action> subcribers = new List<Action>();
+        private readonly List<Action> subscribers = new List<Action>();
 
         private IEnumerable<NetRuleInfo> netRules;
 
@@ -134,14 +134,14 @@ namespace VALVOLIX.Agent.Plus.Implementations
         /// </summary>
         public void SubscribeForChanges(Action ruleSetChangedCallback)
         {
-            this.subcribers.Add(ruleSetChangedCallback);
+            this.subscribers.Add(ruleSetChangedCallback);
         }
 
         private void NotifySubscribers()
         {
             // A throwing callback skips the remaining ones and ends in the catch of
             // ChangeClientRules, after the id has already been stored.
-            this.subcribers.ForEach(x =>
+            this.subscribers.ForEach(x =>
             {
                 x.Invoke();
             });

@@ -20,7 +20,7 @@ namespace VALVOLIX.Agent.Plus.Implementations
     /// </summary>
     public class KavEventLogWatcher : IKavEventLogWatcher
     {
-        private const string EvetlogPath = "Kaspersky Event Log";
+        private const string EventLogPath = "Kaspersky Event Log";
 
         private readonly Logger log = LogManager.GetLogger(typeof(KavEventLogWatcher).ToString());
 
@@ -46,13 +46,13 @@ namespace VALVOLIX.Agent.Plus.Implementations
 
         public void Init()
         {
-            log.Info("Run watcher for '{0}'.", EvetlogPath);
+            log.Info("Run watcher for '{0}'.", EventLogPath);
 
             // Templates are read once here, so edits to the list file apply only after Init runs
             // again.
             this.templates = this.ClientRuleSetProcessor.GetAntivirusEventList();
 
-            var query = new EventLogQuery(EvetlogPath, PathType.LogName);
+            var query = new EventLogQuery(EventLogPath, PathType.LogName);
 
             try
             {
@@ -74,7 +74,7 @@ namespace VALVOLIX.Agent.Plus.Implementations
             {
                 var eventInXmlFormat = e.EventRecord.ToXml();
 
-                this.log.Info("Event published to the event log: {0}.", e.EventRecord.ToXml());
+                this.log.Info("Event published to the event log: {0}.", eventInXmlFormat);
 
                 // The setting is checked again for each event, so events delivered after the
                 // switch is turned off are ignored.

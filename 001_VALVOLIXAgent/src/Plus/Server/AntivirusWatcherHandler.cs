@@ -30,7 +30,7 @@ namespace VALVOLIX.Agent.Plus.Server
     /// </summary>
     public class AntivirusWatcherHandler : AntivirusWatcher.ISync
     {
-        Logger Log = LogManager.GetLogger(typeof(AntivirusWatcherHandler).ToString());
+        private readonly Logger log = LogManager.GetLogger(typeof(AntivirusWatcherHandler).ToString());
 
         [Dependency]
         public IKavEventLogWatcher KavEventLogWatcher { get; set; } 
@@ -50,7 +50,7 @@ namespace VALVOLIX.Agent.Plus.Server
             }
             catch (Exception e)
             {
-                Log.Error(e);
+                log.Error(e);
             }
         }
 
@@ -62,7 +62,7 @@ namespace VALVOLIX.Agent.Plus.Server
             }
             catch (Exception ex)
             {
-                Log.Error(ex);
+                log.Error(ex);
             }
 
             // Reached only when reading the setting throws, in which case the antivirus reads as

@@ -24,7 +24,7 @@ namespace VALVOLIX.Agent.Plus.Server
 
     public class ClientPolicyHandler : DpiSubsystem.ISync
     {
-        Logger Log = LogManager.GetLogger(typeof(ClientPolicyHandler).ToString());
+        private readonly Logger log = LogManager.GetLogger(typeof(ClientPolicyHandler).ToString());
 
         [Dependency]
         public IClientRuleSetProcessor ClientRuleSetProcessor { get; set; } 
@@ -54,7 +54,7 @@ namespace VALVOLIX.Agent.Plus.Server
             }
             catch (Exception e)
             {
-                Log.Error(e);
+                log.Error(e);
             }
         }
     }

@@ -27,7 +27,7 @@ namespace VALVOLIX.Agent.Settings.Implementations
         /// <summary>
         /// Null means the registry has not yet been read.
         /// </summary>
-        private bool? сlientPlusFlag;
+        private bool? clientPlusFlag;
         public SettingsProvider()
         {
             // Loading in the constructor means the settings file is read or created at
@@ -143,7 +143,7 @@ namespace VALVOLIX.Agent.Settings.Implementations
         public int DelayBeforeInitRequest
         {
             // Always zero.
-            get { return 00000; }
+            get { return 0; }
         }
 
         public bool IsActivated
@@ -182,11 +182,11 @@ namespace VALVOLIX.Agent.Settings.Implementations
             {
                 // The registry is read once and the result cached for the lifetime of the
                 // instance.
-                if (!сlientPlusFlag.HasValue)
+                if (!clientPlusFlag.HasValue)
                 {
                     LoadClientPlusFlag();
                 }
-                return сlientPlusFlag.Value;
+                return clientPlusFlag.Value;
             }
         }
 
@@ -382,19 +382,19 @@ namespace VALVOLIX.Agent.Settings.Implementations
                 if (viPNetKey == null)
                 {
                     log.Info("ViPNet Client не установлен, запуск сервера интеграции не возможен.");
-                    сlientPlusFlag = false;
+                    clientPlusFlag = false;
                     return;
                 }
 
                 var packageInfo = viPNetKey.GetValue("PackageInfo");
                 // Only the exact value "Client Plus" sets the flag.
-                сlientPlusFlag = packageInfo != null && packageInfo.ToString() == "Client Plus";
+                clientPlusFlag = packageInfo != null && packageInfo.ToString() == "Client Plus";
             }
             catch (Exception ex)
             {
                 // Any registry error also counts as not Client Plus.
                 log.Error(ex);
-                сlientPlusFlag = false;
+                clientPlusFlag = false;
             }
         }
 

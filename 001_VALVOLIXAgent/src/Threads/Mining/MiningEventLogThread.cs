@@ -90,13 +90,13 @@ namespace VALVOLIX.Agent.Threads.Mining
                 }
             }
             // check removed sources
-            foreach (var watcher in this.sources.Where(x => !settings.Logs.Contains(x.Item1)).ToList())
+            foreach (var source in this.sources.Where(x => !settings.Logs.Contains(x.Item1)).ToList())
             {
                 try
                 {
-                    this.sources.Remove(watcher);
-                    watcher.Item2.Enabled = false;
-                    watcher.Item2.Dispose();
+                    this.sources.Remove(source);
+                    source.Item2.Enabled = false;
+                    source.Item2.Dispose();
                 }
                 catch (Exception e)
                 {

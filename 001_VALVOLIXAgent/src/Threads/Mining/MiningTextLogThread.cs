@@ -128,16 +128,16 @@ namespace VALVOLIX.Agent.Threads.Mining
         /// </summary>
         private void ReInit()
         {
-            var sett = RuleSetProcessorFacade.GetCustomLogSettings();
+            var settings = RuleSetProcessorFacade.GetCustomLogSettings();
             // Null settings, a disabled state or an empty Info list stop the work, and Period and
             // the file list are left as they were.
-            NotWork = sett == null || !sett.Enabled || sett.Info.Count == 0;
+            NotWork = settings == null || !settings.Enabled || settings.Info.Count == 0;
             if (NotWork)
             {
                 return;
             }
             // A period of 0 falls back to 15 seconds. For example, 30 gives 30 seconds.
-            Period = sett.Period == 0 ? TimeSpan.FromSeconds(15) : TimeSpan.FromSeconds(sett.Period);
+            Period = settings.Period == 0 ? TimeSpan.FromSeconds(15) : TimeSpan.FromSeconds(settings.Period);
             // Init mode puts known files at their current end, so only entries written from now on
             // are sent to the cache.
             ChangeList(true);

@@ -46,19 +46,19 @@ namespace VALVOLIX.Agent.Threads.Mining
                 }
                 
                 data = data.Substring(pos + 1);
-                var sData = data.Split(new[] { '[', ']' }, StringSplitOptions.RemoveEmptyEntries);
-                sData = sData.Select(x => x.Trim()).Where(x => x != string.Empty).ToArray();
-                if (sData.Length < 5)
+                var fields = data.Split(new[] { '[', ']' }, StringSplitOptions.RemoveEmptyEntries);
+                fields = fields.Select(x => x.Trim()).Where(x => x != string.Empty).ToArray();
+                if (fields.Length < 5)
                 {
                     return null;
                 }
-                var res = new NetAlertData { Title = sData[1].Trim() };
+                var res = new NetAlertData { Title = fields[1].Trim() };
                 try
                 {
-                    var st = sData[0].Split(':');
-                    if (st.Length > 1)
+                    var ids = fields[0].Split(':');
+                    if (ids.Length > 1)
                     {
-                        res.Sid = int.Parse(st[1]);
+                        res.Sid = int.Parse(ids[1]);
                         if (res.Sid < 200)
                         {
                             res.Sid += 2500000;
@@ -71,10 +71,10 @@ namespace VALVOLIX.Agent.Threads.Mining
                 }
 
                 res.Details = "[" + data;
-                res.Classification = sData[2].Replace("Classification:", string.Empty);
-                var leveVal = 0;
-                int.TryParse(sData[3].Replace("Priority:", string.Empty), out leveVal);
-                res.Level = this.InvertLevel(leveVal);
+                res.Classification = fields[2].Replace("Classification:", string.Empty);
+                var level = 0;
+                int.TryParse(fields[3].Replace("Priority:", string.Empty), out level);
+                res.Level = this.InvertLevel(level);
                 return res;
             }
             catch (Exception e)
@@ -157,13 +157,13 @@ namespace VALVOLIX.Agent.Threads.Mining
                         }
                     }
 
-                    var dm = new RuleInfo
+                    var ruleInfo = new RuleInfo
                                  {
                                      Comment = res.Title,
                                      Level = res.Level,
                                      SigID = res.Sid
                                  };
-                    this.StatisticsAggregator.NetRuleFired(dm, res.Details);
+                    this.StatisticsAggregator.NetRuleFired(ruleInfo, res.Details);
                 }
 
                 if (this.needStop)

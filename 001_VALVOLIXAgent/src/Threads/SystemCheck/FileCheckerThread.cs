@@ -65,10 +65,10 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
 
         private void ClearCheckers()
         {
-            foreach (var chr in this.checkers.ToArray())
+            foreach (var checker in this.checkers.ToArray())
             {
-                chr.Stop();
-                this.checkers.Remove(chr);
+                checker.Stop();
+                this.checkers.Remove(checker);
             }
         }
 
@@ -86,15 +86,15 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
 
             var sig = 1;
             var minSig = MonitoringMethod.FileControl.GetMinSig();
-            foreach (var f in settings.Folders)
+            foreach (var folder in settings.Folders)
             {
-                var chr = new FileChecker();
+                var checker = new FileChecker();
                 try
                 {
-                    var fSig = minSig + sig;
-                    chr.Init(f, s => this.AddLog(s, settings, fSig));
+                    var folderSig = minSig + sig;
+                    checker.Init(folder, s => this.AddLog(s, settings, folderSig));
 
-                    this.checkers.Add(chr);
+                    this.checkers.Add(checker);
                 }
                 catch (Exception e)
                 {

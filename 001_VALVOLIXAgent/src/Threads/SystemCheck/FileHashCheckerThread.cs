@@ -46,24 +46,24 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
             return false;
         }
 
-        private static void GetDir(string root, List<string> list, List<string> st, int index = 0)
+        private static void GetDir(string root, List<string> list, List<string> segments, int index = 0)
         {
             if (!Directory.Exists(root))
             {
                 return;
             }
 
-            if (st.Count <= index)
+            if (segments.Count <= index)
             {
                 list.Add(root);
                 return;
             }
 
-            var cur = st[index];
+            var cur = segments[index];
             index++;
             if (cur != "*")
             {
-                GetDir(Path.Combine(root, cur), list, st, index);
+                GetDir(Path.Combine(root, cur), list, segments, index);
             }
             else
             {
@@ -75,7 +75,7 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
 
                 foreach (var dir in dirs)
                 {
-                    GetDir(Path.Combine(root, dir), list, st, index);
+                    GetDir(Path.Combine(root, dir), list, segments, index);
                 }
             }
         }
@@ -98,10 +98,10 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
 
         private void ClearCheckers()
         {
-            foreach (var chr in this.checkers.ToArray())
+            foreach (var checker in this.checkers.ToArray())
             {
-                chr.Stop();
-                this.checkers.Remove(chr);
+                checker.Stop();
+                this.checkers.Remove(checker);
             }
         }
 
@@ -117,8 +117,7 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
                 return null;
             }
 
-            var res = GetDirs(path);
-            return res;
+            return GetDirs(path);
         }
 
         private void ReInit()
@@ -135,9 +134,9 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
 
             var sig = 1;
             var minSig = MonitoringMethod.FileHashControl.GetMinSig();
-            foreach (var f in settings.Folders)
+            foreach (var folder in settings.Folders)
             {
-                var paths = this.GetPath(f.Path);
+                var paths = this.GetPath(folder.Path);
                 if (paths == null || paths.Count == 0)
                 {
                     continue;
@@ -145,12 +144,12 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
 
                 foreach (var path in paths)
                 {
-                    var chr = new FileHashChecker();
+                    var checker = new FileHashChecker();
                     try
                     {
-                        var fSig = minSig + sig;
-                        chr.Init(f, path, fSig, this.AddLog);
-                        this.checkers.Add(chr);
+                        var folderSig = minSig + sig;
+                        checker.Init(folder, path, folderSig, this.AddLog);
+                        this.checkers.Add(checker);
                         sig++;
                     }
                     catch (Exception e)

@@ -40,11 +40,11 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
             {
                 return false;
             }
-            var set = this.RuleSetProcessorFacade.GetInstallAppChangerSettings();
+            var settings = this.RuleSetProcessorFacade.GetInstallAppChangerSettings();
             this.log.Info("Мониторинг установленных приложений: появилась новая запись.");
             foreach (var s in res)
             {
-                var rule = new RuleInfo { Level = set.Level, SigID = MonitoringMethod.InstallAppControl.GetMinSig(), Comment = Resources.ApplicationInstallationControl };
+                var rule = new RuleInfo { Level = settings.Level, SigID = MonitoringMethod.InstallAppControl.GetMinSig(), Comment = Resources.ApplicationInstallationControl };
                 this.StatisticsAggregator.SysRuleFired(rule, s);
             }
             

@@ -54,16 +54,16 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
             var minSig = MonitoringMethod.ProcessControl.GetMinSig();
             var sb = new StringBuilder();
             res.ForEach(x => sb.AppendLine(x));
-            var log = sb.ToString();
-            var dm = new SpecialEventInfo
+            var text = sb.ToString();
+            var eventInfo = new SpecialEventInfo
                          {
                              Date = DateTime.Now,
                              Level = info.Level,
                              SigId = minSig,
                              Comment = Resources.ProcessChanges,
-                             Log = log
+                             Log = text
                          };
-            this.ProcessEventCache.Add(dm);
+            this.ProcessEventCache.Add(eventInfo);
             
             return false;
         }

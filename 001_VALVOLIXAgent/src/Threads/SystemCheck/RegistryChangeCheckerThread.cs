@@ -38,20 +38,20 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
         protected override bool DoWork()
         {
             var minSig = MonitoringMethod.RegeditControl.GetMinSig();
-            foreach (var chr in this.checkers)
+            foreach (var checker in this.checkers)
             {
-                var res = chr.CheckChangeList();
+                var res = checker.CheckChangeList();
                 if (res.Count == 0)
                 {
                     continue;
                 }
-                this.log.Info("Обнаружено {0} изменений в ветке реестра {1}.", res.Count, chr.RegistryPath);
+                this.log.Info("Обнаружено {0} изменений в ветке реестра {1}.", res.Count, checker.RegistryPath);
                 var settings = this.RuleSetProcessor.GetRegistryChangeCheckSettings();
                 var rule = new RuleInfo
                                {
                                    Level = settings.Level,
-                                   SigID = minSig + chr.ID,
-                                   Comment = string.Format("Изменено {0}", chr.RegistryPath)
+                                   SigID = minSig + checker.ID,
+                                   Comment = string.Format("Изменено {0}", checker.RegistryPath)
                                };
                 res.ForEach(x => this.StatisticsAggregator.SysRuleFired(rule, x));
             }

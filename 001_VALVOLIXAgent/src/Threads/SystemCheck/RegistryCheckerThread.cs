@@ -19,7 +19,7 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
 
     public class RegistryCheckerThread : ThreadBase
     {
-        private readonly List<RegistryChecker> checker = new List<RegistryChecker>();
+        private readonly List<RegistryChecker> checkers = new List<RegistryChecker>();
 
         private readonly ILogger log = LogManager.GetLogger(typeof(RegistryCheckerThread).ToString());
         
@@ -38,9 +38,9 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
         protected override bool DoWork()
         {
             var minSig = MonitoringMethod.RegeditControl.GetMinSig() + 100;
-            foreach (var chr in this.checker)
+            foreach (var checker in this.checkers)
             {
-                var res = chr.CheckChangeList();
+                var res = checker.CheckChangeList();
                 if (res.Count == 0)
                 {
                     continue;
@@ -52,7 +52,7 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
                     var rule = new RuleInfo
                                    {
                                        Level = settings.Level,
-                                       SigID = minSig + chr.ID,
+                                       SigID = minSig + checker.ID,
                                        Comment = L10n.Properties.Resources.RegistryChangeDiscovered
                                    };
                     this.StatisticsAggregator.SysRuleFired(rule, s);
@@ -72,14 +72,14 @@ namespace VALVOLIX.Agent.Threads.SystemCheck
             }
 
             this.Period = TimeSpan.FromSeconds(settings.Period);
-            this.checker.Clear();
+            this.checkers.Clear();
             var i = 1;
             foreach (var key in settings.Keys.Select(x => x.Key).ToArray())
             {
-                var chr = new RegistryChecker { ID = i };
-                if (chr.Init(key))
+                var checker = new RegistryChecker { ID = i };
+                if (checker.Init(key))
                 {
-                    this.checker.Add(chr);
+                    this.checkers.Add(checker);
                 }
                 i++;
             }
