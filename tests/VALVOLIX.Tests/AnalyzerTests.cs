@@ -25,8 +25,8 @@ namespace VALVOLIX.Tests
             get
             {
                 var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-                while (!Directory.Exists(Path.Combine(dir.FullName, "001_VALVOLIXAgent"))) dir = dir.Parent;
-                return Path.Combine(dir.FullName, "001_VALVOLIXAgent", "RulePack", "Version_1");
+                while (!Directory.Exists(Path.Combine(dir.FullName, "VALVOLIXAgent"))) dir = dir.Parent;
+                return Path.Combine(dir.FullName, "VALVOLIXAgent", "RulePack", "Version_1");
             }
         }
 
