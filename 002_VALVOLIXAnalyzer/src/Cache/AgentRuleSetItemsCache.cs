@@ -25,7 +25,7 @@ namespace VALVOLIX.Analyzer.Cache
         /// Returned as is to callers, who add or remove actions; nothing in this class invokes
         /// them.
         /// </summary>
-        private readonly List<Action> subcribers = new List<Action>();
+        private readonly List<Action> subscribers = new List<Action>();
 
         private List<AlertCategory> alertCategories = new List<AlertCategory>();
 
@@ -123,7 +123,7 @@ namespace VALVOLIX.Analyzer.Cache
 
         public List<Action> GetSubscribers(Guid organizationId)
         {
-            return this.subcribers;
+            return this.subscribers;
         }
 
         /// <summary>

@@ -16,8 +16,8 @@ namespace VALVOLIX.Analyzer.Cache
     {
         #region Actions
 
-        private readonly Dictionary<Guid, List<Action>> subcribersMap = new Dictionary<Guid, List<Action>>();
-        private readonly object subcribersLocker = new object();
+        private readonly Dictionary<Guid, List<Action>> subscribersMap = new Dictionary<Guid, List<Action>>();
+        private readonly object subscribersLocker = new object();
 
         /// <summary>
         /// Returns the stored list itself, not a copy, so adding or invoking subscribers happens
@@ -25,11 +25,11 @@ namespace VALVOLIX.Analyzer.Cache
         /// </summary>
         public List<Action> GetSubscribers(Guid organizationId)
         {
-            lock (subcribersLocker)
+            lock (subscribersLocker)
             {
-                if (!subcribersMap.ContainsKey(organizationId))
-                    subcribersMap.Add(organizationId, new List<Action>());
-                return subcribersMap[organizationId];
+                if (!subscribersMap.ContainsKey(organizationId))
+                    subscribersMap.Add(organizationId, new List<Action>());
+                return subscribersMap[organizationId];
             }
         }
 
@@ -64,7 +64,7 @@ namespace VALVOLIX.Analyzer.Cache
             {
                 if (!alertCategoriesMap.ContainsKey(organizationId))
                     alertCategoriesMap.Add(organizationId, value);
-                else alertCategoriesMap[organizationId] = value; ;
+                else alertCategoriesMap[organizationId] = value;
             }
         }
 
@@ -149,7 +149,7 @@ namespace VALVOLIX.Analyzer.Cache
             {
                 if (!netRulesMap.ContainsKey(organizationId))
                     netRulesMap.Add(organizationId, value);
-                else netRulesMap[organizationId] = value; ;
+                else netRulesMap[organizationId] = value;
             }
         }
 
@@ -172,7 +172,7 @@ namespace VALVOLIX.Analyzer.Cache
             {
                 if (!processRulesMap.ContainsKey(organizationId))
                     processRulesMap.Add(organizationId, value);
-                else processRulesMap[organizationId] = value; ;
+                else processRulesMap[organizationId] = value;
             }
         }
 
@@ -222,7 +222,7 @@ namespace VALVOLIX.Analyzer.Cache
             {
                 if (!rulesConfMap.ContainsKey(organizationId))
                     rulesConfMap.Add(organizationId, value);
-                else rulesConfMap[organizationId] = value; ;
+                else rulesConfMap[organizationId] = value;
             }
         }
 
@@ -249,7 +249,7 @@ namespace VALVOLIX.Analyzer.Cache
             {
                 if (!rulesMap.ContainsKey(organizationId))
                     rulesMap.Add(organizationId, value);
-                else rulesMap[organizationId] = value; ;
+                else rulesMap[organizationId] = value;
             }
         }
 
@@ -312,7 +312,7 @@ namespace VALVOLIX.Analyzer.Cache
             {
                 if (!decodersMap.ContainsKey(organizationId))
                     decodersMap.Add(organizationId, value);
-                else decodersMap[organizationId] = value; ;
+                else decodersMap[organizationId] = value;
             }
         }
 

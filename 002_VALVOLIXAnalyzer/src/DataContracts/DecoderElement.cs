@@ -38,11 +38,11 @@ namespace VALVOLIX.Analyzer.DataContracts
 
             // Trimming happens after the offset is applied, so spaces right after the offset do
             // not affect the match.
-            string arstr = line.Substring(offset).Trim();
+            string text = line.Substring(offset).Trim();
 
             // Gives null, not a failed Match, when nothing matches. An offset equal to the length
             // leaves an empty string, which never matches.
-            Match match = Regex.Match(arstr);
+            Match match = Regex.Match(text);
 
             return match;
         }

@@ -42,9 +42,7 @@ namespace VALVOLIX.Analyzer.DataContracts
                 return false;
             }
 
-            bool result = lines.Any(x => regex.IsMatch(x));
-
-            return result;
+            return lines.Any(x => regex.IsMatch(x));
         }
 
         public Match Match(string line)
@@ -87,9 +85,7 @@ namespace VALVOLIX.Analyzer.DataContracts
 
             // Each line is matched on its own and the first success wins. When DotIncludeNewLines
             // is also set the breaks are already gone, so this yields one line.
-            string[] lines = line.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
-
-            return lines;
+            return line.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
         }
     }
 }

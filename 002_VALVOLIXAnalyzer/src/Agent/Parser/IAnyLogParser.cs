@@ -8,7 +8,7 @@ namespace VALVOLIX.Analyzer.Agent.Parser
     /// </summary>
     public interface IAnyLogParser
     {
-        #region Public methodsы
+        #region Public methods
 
         List<string> GetAllList(string path, out int lastLineNumber, Encoding encoding = null);
 

@@ -5,7 +5,7 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck
 {
     public interface IFileChecker
     {
-        #region Public methodsы
+        #region Public methods
 
         /// <summary>
         /// Same shape as IEventLogChecker, but configured by a FileLogInfo.

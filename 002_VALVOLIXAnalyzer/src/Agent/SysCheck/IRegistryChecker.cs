@@ -10,7 +10,7 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck
 
         #endregion
 
-        #region Public methodsы
+        #region Public methods
 
         List<string> CheckChangeList();
 

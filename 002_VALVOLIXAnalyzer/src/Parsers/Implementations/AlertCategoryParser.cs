@@ -85,21 +85,21 @@ namespace VALVOLIX.Analyzer.Parsers.Implementations
 					return null;
 				}
 
-				var keys = line.Split(Separator);
+				var columns = line.Split(Separator);
 				// Lines without exactly five fields are dropped, so a value containing ';' loses
 				// its whole row.
-				if (keys.Length != 5)
+				if (columns.Length != 5)
 				{
 					return null;
 				}
 
 				return new AlertCategory
 				{
-					Type = keys[0],
-					Tag = keys[1],
-					Name = keys[2],
-					Description = keys[3],
-					Action = keys[4]
+					Type = columns[0],
+					Tag = columns[1],
+					Name = columns[2],
+					Description = columns[3],
+					Action = columns[4]
 				};
 			}
 			catch (Exception ex)

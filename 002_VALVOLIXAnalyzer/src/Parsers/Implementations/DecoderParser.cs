@@ -60,14 +60,14 @@ namespace VALVOLIX.Analyzer.Parsers.Implementations
 			var result = new List<DecoderInfo>();
 			foreach (var decoderInfo in decoders)
 			{
-				var finded = GetFromHierarchy(result, decoderInfo.Parent);
-				if (finded.Count == 0)
+				var parents = GetFromHierarchy(result, decoderInfo.Parent);
+				if (parents.Count == 0)
 				{
 					result.Add(decoderInfo);
 				}
 				else
 				{
-					foreach (var item in finded)
+					foreach (var item in parents)
 					{
 						if (item.Children == null)
 						{
@@ -136,9 +136,9 @@ namespace VALVOLIX.Analyzer.Parsers.Implementations
 			// When order is blank, FieldOrdering is never assigned.
 			decoder.FieldOrdering = new List<Action<EventInfo, string>>();
 
-			foreach (var rule in orderList)
+			foreach (var field in orderList)
 			{
-				switch (rule)
+				switch (field)
 				{
 					case "user":
 					case "dstuser":
@@ -182,7 +182,7 @@ namespace VALVOLIX.Analyzer.Parsers.Implementations
 						decoder.FieldOrdering.Add(decoder.SetSystemName);
 						break;
 					default:
-						log.Error("Wrong field '{0}' in the order.", rule);
+						log.Error("Wrong field '{0}' in the order.", field);
 						break;
 				}
 			}

@@ -65,25 +65,25 @@ namespace VALVOLIX.Analyzer.Parsers.Implementations
 
         private XElement GetRules(Contracts.DataContracts.LinuxConfigInfo config)
         {
-            XElement rule_inc = new XElement("rule_dir", "etc/rules");
+            XElement ruleDir = new XElement("rule_dir", "etc/rules");
             // Only rule files whose names end in .xml are meant to be picked up from etc/rules.
-            rule_inc.Add(new XAttribute("pattern", ".xml$"));
-            return new XElement("rules", rule_inc);
+            ruleDir.Add(new XAttribute("pattern", ".xml$"));
+            return new XElement("rules", ruleDir);
         }
 
         private XElement GetAlerts(Contracts.DataContracts.LinuxConfigInfo config)
         {
-            XElement lvl = new XElement("log_alert_level", 1);
-            return new XElement("alerts", lvl);
+            XElement level = new XElement("log_alert_level", 1);
+            return new XElement("alerts", level);
         }
 
         private XElement GetLocalFile(Contracts.DataContracts.LinuxLogFileInfo logFile)
         {
-            XElement lconfElement = new XElement("localfile");
+            XElement localFileElement = new XElement("localfile");
             // A blank or whitespace format falls back to syslog.
-            lconfElement.Add(new XElement("log_format", String.IsNullOrWhiteSpace(logFile.Format) ? "syslog" : logFile.Format));
-            lconfElement.Add(new XElement("location", logFile.Path));
-            return lconfElement;
+            localFileElement.Add(new XElement("log_format", String.IsNullOrWhiteSpace(logFile.Format) ? "syslog" : logFile.Format));
+            localFileElement.Add(new XElement("location", logFile.Path));
+            return localFileElement;
         }
     }
 }

@@ -50,37 +50,37 @@ namespace VALVOLIX.Analyzer.Parsers.Implementations
                 return null;
             }
 
-            string msg_start = "(msg:\"";
-            int first_index = line.IndexOf(msg_start, 0, StringComparison.InvariantCultureIgnoreCase);
-            if (first_index < 0)
+            string msgStart = "(msg:\"";
+            int firstIndex = line.IndexOf(msgStart, 0, StringComparison.InvariantCultureIgnoreCase);
+            if (firstIndex < 0)
             {
                 return null;
             }
 
-            string msg_end = "\";";
-            int last_index = line.IndexOf(msg_end, first_index + msg_start.Length, StringComparison.InvariantCultureIgnoreCase);
-            if (last_index < 0)
+            string msgEnd = "\";";
+            int lastIndex = line.IndexOf(msgEnd, firstIndex + msgStart.Length, StringComparison.InvariantCultureIgnoreCase);
+            if (lastIndex < 0)
             {
                 return null;
             }
 
-            string message = line.Substring(first_index + msg_start.Length, last_index - first_index - msg_start.Length);
+            string message = line.Substring(firstIndex + msgStart.Length, lastIndex - firstIndex - msgStart.Length);
 
-            string sig = "sid:";
+            string sidKey = "sid:";
             // sid is searched only after the message ends, so "sid:" inside the message text is
             // not picked up.
-            first_index = line.IndexOf(sig, last_index + msg_end.Length, StringComparison.InvariantCultureIgnoreCase);
-            if (first_index < 0)
+            firstIndex = line.IndexOf(sidKey, lastIndex + msgEnd.Length, StringComparison.InvariantCultureIgnoreCase);
+            if (firstIndex < 0)
             {
                 return null;
             }
-            last_index = line.IndexOf(";", first_index + sig.Length, StringComparison.InvariantCultureIgnoreCase);
-            if (last_index < 0)
+            lastIndex = line.IndexOf(";", firstIndex + sidKey.Length, StringComparison.InvariantCultureIgnoreCase);
+            if (lastIndex < 0)
             {
                 return null;
             }
             int sid;
-            if (!Int32.TryParse(line.Substring(first_index + sig.Length, last_index - first_index - sig.Length).Trim(), out sid))
+            if (!Int32.TryParse(line.Substring(firstIndex + sidKey.Length, lastIndex - firstIndex - sidKey.Length).Trim(), out sid))
             {
                 return null;
             }

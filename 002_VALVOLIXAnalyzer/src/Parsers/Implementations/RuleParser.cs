@@ -34,8 +34,8 @@ namespace VALVOLIX.Analyzer.Parsers.Implementations
                 // with value 10 turns every "$X" into "10", but not the start of "$XY".
                 foreach (XElement variable in XElement.Parse(group).Elements("var"))
                 {
-                    string var_name = GetAttributeValue(variable, "name");
-                    group = Regex.Replace(group, Regex.Escape("$" + var_name) + @"(?!\w)", x => variable.Value);
+                    string varName = GetAttributeValue(variable, "name");
+                    group = Regex.Replace(group, Regex.Escape("$" + varName) + @"(?!\w)", x => variable.Value);
                 }
                 // Only rule elements directly inside a group are read. Each one receives the
                 // group's name attribute.
@@ -137,15 +137,15 @@ namespace VALVOLIX.Analyzer.Parsers.Implementations
             List<RuleInfo> arranged = new List<RuleInfo>();
             foreach (RuleInfo ri in rules)
             {
-                var sigChild = GetSigIds(ri.IfSid).SelectMany(x => GetFromHierarchy(arranged, x)).Distinct().ToList();
-                var matchChild = GetSigIds(ri.IfMatchedSid).SelectMany(x => GetFromHierarchy(arranged, x)).Distinct().ToList();
-                if (sigChild.Count == 0 && matchChild.Count == 0)
+                var sigParents = GetSigIds(ri.IfSid).SelectMany(x => GetFromHierarchy(arranged, x)).Distinct().ToList();
+                var matchParents = GetSigIds(ri.IfMatchedSid).SelectMany(x => GetFromHierarchy(arranged, x)).Distinct().ToList();
+                if (sigParents.Count == 0 && matchParents.Count == 0)
                 {
                     arranged.Add(ri);
                 }
                 else
                 {
-                    foreach (RuleInfo parent in sigChild)
+                    foreach (RuleInfo parent in sigParents)
                     {
                         if (parent.IfSigChildren == null)
                         {
@@ -153,7 +153,7 @@ namespace VALVOLIX.Analyzer.Parsers.Implementations
                         }
                         parent.IfSigChildren.Add(ri);
                     }
-                    foreach (RuleInfo parent in matchChild)
+                    foreach (RuleInfo parent in matchParents)
                     {
                         if (parent.IfSigMatchChildren == null)
                         {
@@ -285,9 +285,9 @@ namespace VALVOLIX.Analyzer.Parsers.Implementations
             ri.MaxSize = GetIntZeroAttributeValue(rule, "maxsize");
             if (GetIntAttributeValue(rule, "ignore") >= 0)
             {
-                int tmp;
-                ri.Ignore = ParseIgnores(rule, out tmp);
-                ri.IgnorePeriod = tmp;
+                int ignorePeriod;
+                ri.Ignore = ParseIgnores(rule, out ignorePeriod);
+                ri.IgnorePeriod = ignorePeriod;
             }
             // A rule with no child elements is rejected even if its attributes are valid.
             if (!rule.Elements().Any())
@@ -298,13 +298,13 @@ namespace VALVOLIX.Analyzer.Parsers.Implementations
             // The enclosing group name is joined to the rule's own groups without a separator, so
             // it must end with a comma to stay separate. For example, "syslog," + "sshd," splits
             // into [syslog, sshd], and empty pieces are dropped.
-            string gr = groups + GetAllElementsContent(rule, "group");
-            if (String.IsNullOrEmpty(gr))
+            string allGroups = groups + GetAllElementsContent(rule, "group");
+            if (String.IsNullOrEmpty(allGroups))
             {
                 log.Error("Invalid rule - no group options found.");
                 return null;
             }
-            ri.Groups = gr.Split(',').ToList().Where(x => !string.IsNullOrWhiteSpace(x)).ToList();
+            ri.Groups = allGroups.Split(',').ToList().Where(x => !string.IsNullOrWhiteSpace(x)).ToList();
             ri.IfGroup = GetSingleElementValue(rule, "if_group");
             ri.IfMatchedGroups = GetCommaSeparatedData(rule, "if_matched_group");
             ri.Comment = GetAllElementsContent(rule, "description");
@@ -329,16 +329,16 @@ namespace VALVOLIX.Analyzer.Parsers.Implementations
                 ri.ContextOptions |= ContextOptions.SAME_SRCIP;
             }
             ri.IfMatchedSid = GetSingleElementValue(rule, "if_matched_sid");
-            foreach (XElement infos in rule.Elements("info"))
+            foreach (XElement infoElement in rule.Elements("info"))
             {
-                RuleInfoDetail inf = ParseDetails(infos);
-                if (inf != null)
+                RuleInfoDetail detail = ParseDetails(infoElement);
+                if (detail != null)
                 {
                     if (ri.Details == null)
                     {
                         ri.Details = new List<RuleInfoDetail>();
                     }
-                    ri.Details.Add(inf);
+                    ri.Details.Add(detail);
                 }
             }
             return ri;

@@ -233,9 +233,9 @@ namespace VALVOLIX.Analyzer.Parsers.Implementations
                     return null;
                 }
 
-                Regex arintRegex = CreateRegex(regex, ignoreCase);
+                Regex compiledRegex = CreateRegex(regex, ignoreCase);
 
-                return new RegexEx(arintRegex)
+                return new RegexEx(compiledRegex)
                            {
                                Multiline = multiline, 
                                DotIncludeNewLines = dotincludenewlines, 
@@ -268,7 +268,7 @@ namespace VALVOLIX.Analyzer.Parsers.Implementations
             // Names are lower-cased and stripped of their namespace before lookup, so
             // knownAttributes and knownElements must hold lower-case local names. Only the rule's
             // own attributes and direct children are checked.
-            foreach (string allAttribute in 
+            foreach (string attributeName in 
                 rule.Attributes()
                     .Select(x => x.Name)
                     .Select(x => x.LocalName.ToLowerInvariant())
@@ -277,22 +277,22 @@ namespace VALVOLIX.Analyzer.Parsers.Implementations
             {
                 // Each name is kept once, and names accumulate across every rule this parser
                 // instance sees.
-                if (!unknownAttributes.Contains(allAttribute))
+                if (!unknownAttributes.Contains(attributeName))
                 {
-                    unknownAttributes.Add(allAttribute);
+                    unknownAttributes.Add(attributeName);
                 }
             }
 
-            foreach (string allElement in 
+            foreach (string elementName in 
                 rule.Elements()
                     .Select(x => x.Name)
                     .Select(x => x.LocalName.ToLowerInvariant())
                     .Where(x => !knownElements.Contains(x))
                     .ToList())
             {
-                if (!unknownElements.Contains(allElement))
+                if (!unknownElements.Contains(elementName))
                 {
-                    unknownElements.Add(allElement);
+                    unknownElements.Add(elementName);
                 }
             }
         }

@@ -112,16 +112,15 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
             int split = strValue.IndexOf(':');
 
             string sigId = split > 0 ? strValue.Substring(0, split) : strValue;
-            string lvlText = split > 0 ? strValue.Substring(split + 1) : "1";
+            string levelText = split > 0 ? strValue.Substring(split + 1) : "1";
 
             // int.Parse throws OverflowException when the digits exceed Int32. At that point Log
             // has already been changed.
-            var rule = new RuleInfo
+            return new RuleInfo
             {
-                Level = int.Parse(lvlText),
+                Level = int.Parse(levelText),
                 SigID = int.Parse(sigId)
             };
-            return rule;
         }
     }
 }

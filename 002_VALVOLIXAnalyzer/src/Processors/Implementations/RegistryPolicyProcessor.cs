@@ -33,9 +33,9 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
             var newRegistryRights = this.GetRegistryRights(registryAudit.Items.Where(x => x.Succeed).ToList());
             if (!newRegistryRights.HasValue)
                return;
-            var tuple = this.GetFlags(registryAudit.ApplianceMode);
+            var flags = this.GetFlags(registryAudit.ApplianceMode);
             // The Success audit rule for Everyone is added to the key's current audit rules.
-            oldRegistrySecurity.AddAuditRule(new RegistryAuditRule(everyone, newRegistryRights.Value, tuple.Item1, tuple.Item2, AuditFlags.Success));
+            oldRegistrySecurity.AddAuditRule(new RegistryAuditRule(everyone, newRegistryRights.Value, flags.Item1, flags.Item2, AuditFlags.Success));
             this.SetAccessControlToKey(registryKey, oldRegistrySecurity);
             foreach (var exceptionPath in registryAudit.ExceptionPaths)
             {
@@ -75,9 +75,9 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
          if (rights.Count == 0)
             return null;
          var result = rights.First();
-         foreach (var registryRightse in rights)
+         foreach (var registryRights in rights)
          {
-            result = result | registryRightse;
+            result = result | registryRights;
          }
          return result;
       }
@@ -100,9 +100,9 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
          }
       }
 
-      private void SetAccessControlToKey(RegistryKey key, RegistrySecurity rs)
+      private void SetAccessControlToKey(RegistryKey key, RegistrySecurity security)
       {
-         key.SetAccessControl(rs);
+         key.SetAccessControl(security);
       }
 
       #endregion

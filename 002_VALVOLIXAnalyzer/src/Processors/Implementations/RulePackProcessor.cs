@@ -51,12 +51,12 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
 
         public byte[] SavePack(Guid organizationId, bool isLoadedRulePack)
         {
-            string tRuleSetFolder = FileSystemTools.GenerateRandomPathInTempFolder();
+            string ruleSetFolder = FileSystemTools.GenerateRandomPathInTempFolder();
             try
             {
-                Directory.CreateDirectory(tRuleSetFolder);
-                RuleSetProcessor.Save(organizationId, tRuleSetFolder, isLoadedRulePack);
-                return ZipRulePack(tRuleSetFolder);
+                Directory.CreateDirectory(ruleSetFolder);
+                RuleSetProcessor.Save(organizationId, ruleSetFolder, isLoadedRulePack);
+                return ZipRulePack(ruleSetFolder);
             }
             catch (Exception e)
             {
@@ -66,9 +66,9 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
             {
                 try
                 {
-                    if (Directory.Exists(tRuleSetFolder))
+                    if (Directory.Exists(ruleSetFolder))
                     {
-                        Directory.Delete(tRuleSetFolder, true);
+                        Directory.Delete(ruleSetFolder, true);
                     }
                 }
                 catch (Exception e)
@@ -83,26 +83,26 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
 
         public void SetAgentConfigName(string filePath, string rulePackName)
         {
-            string tTempLocalFolder = FileSystemTools.GenerateRandomPathInTempFolder();
+            string tempLocalFolder = FileSystemTools.GenerateRandomPathInTempFolder();
             try
             {
                 // Clears any leftover folder at this path so the unpacked contents come only from
                 // this pack.
-                if (Directory.Exists(tTempLocalFolder ))
+                if (Directory.Exists(tempLocalFolder))
                 {
-                    Directory.Delete(tTempLocalFolder , true);
+                    Directory.Delete(tempLocalFolder , true);
                 }
-                Directory.CreateDirectory(tTempLocalFolder );
-                ZipHelper.Unpack(filePath, tTempLocalFolder );
-                var tAgentConfigInfo = RuleSetProcessor.LoadWindowsAgentConfig(tTempLocalFolder );
+                Directory.CreateDirectory(tempLocalFolder);
+                ZipHelper.Unpack(filePath, tempLocalFolder);
+                var agentConfigInfo = RuleSetProcessor.LoadWindowsAgentConfig(tempLocalFolder);
 
-                tAgentConfigInfo.Name = rulePackName;
+                agentConfigInfo.Name = rulePackName;
 
-                RuleSetProcessor.SaveAgentConfig(tTempLocalFolder, tAgentConfigInfo);
+                RuleSetProcessor.SaveAgentConfig(tempLocalFolder, agentConfigInfo);
 
                 // Overwrites the original pack file. If an earlier step throws, the file is left
                 // as it was.
-                File.WriteAllBytes(filePath, ZipRulePack(tTempLocalFolder));
+                File.WriteAllBytes(filePath, ZipRulePack(tempLocalFolder));
             }
             catch (Exception e)
             {
@@ -110,18 +110,18 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
             }
             finally
             {
-                Directory.Delete(tTempLocalFolder, true);
+                Directory.Delete(tempLocalFolder, true);
             }
         }
 
         public bool UnpackAndLoad(Guid organizationId, byte[] rulePackData, bool parseRules = true)
         {
-            var tFolderPath = FileSystemTools.GenerateRandomPathInTempFolder();
+            var tempFolderPath = FileSystemTools.GenerateRandomPathInTempFolder();
             try
             {
                 // The sources are kept in memory because the temporary folder is deleted in
                 // finally right after loading.
-                return DoUnpackToFolderAndLoad(organizationId, tFolderPath, rulePackData, true, parseRules);
+                return DoUnpackToFolderAndLoad(organizationId, tempFolderPath, rulePackData, true, parseRules);
             }
             catch (Exception e)
             {
@@ -130,7 +130,7 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
             }
             finally
             {
-                Directory.Delete(tFolderPath, true);
+                Directory.Delete(tempFolderPath, true);
             }
         }
 
@@ -146,19 +146,19 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
             // Preset so that every early failure below reports a format error. It is cleared only
             // on success.
             errorMessage = Resources.RulesFileIncorrectFormat_Text;
-            string tTempLocalFolder = FileSystemTools.GenerateRandomPathInTempFolder();
+            string tempLocalFolder = FileSystemTools.GenerateRandomPathInTempFolder();
 
             try
             {
-                if (Directory.Exists(tTempLocalFolder))
+                if (Directory.Exists(tempLocalFolder))
                 {
-                    Directory.Delete(tTempLocalFolder, true);
+                    Directory.Delete(tempLocalFolder, true);
                 }
-                Directory.CreateDirectory(tTempLocalFolder);
-                ZipHelper.Unpack(filepath, tTempLocalFolder);
+                Directory.CreateDirectory(tempLocalFolder);
+                ZipHelper.Unpack(filepath, tempLocalFolder);
                 // Counts only top-level files, so an archive that holds nothing but subfolders
                 // fails here.
-                if (Directory.GetFiles(tTempLocalFolder).Length == 0)
+                if (Directory.GetFiles(tempLocalFolder).Length == 0)
                 {
                     return false;
                 }
@@ -197,7 +197,7 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
             }
             finally
             {
-                Directory.Delete(tTempLocalFolder, true);
+                Directory.Delete(tempLocalFolder, true);
             }
         }
       
@@ -252,11 +252,11 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
                 // Top-level files go to the archive root and each subfolder keeps its own name, so
                 // the zip mirrors the folder layout.
                 zipFile.AddFiles(Directory.GetFiles(folderPath), string.Empty);
-                var tDirectories = Directory.GetDirectories(folderPath);
-                foreach (var tDirectory in tDirectories)
+                var directories = Directory.GetDirectories(folderPath);
+                foreach (var directory in directories)
                 {
-                    var folderName  = Path.GetFileName(tDirectory);
-                    zipFile.AddDirectory(tDirectory, folderName);
+                    var folderName = Path.GetFileName(directory);
+                    zipFile.AddDirectory(directory, folderName);
                 }
 
                 using (var memoryStream = new MemoryStream())

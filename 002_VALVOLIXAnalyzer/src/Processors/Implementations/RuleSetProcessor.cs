@@ -57,8 +57,8 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
 			// "\/" turns it into an escaped forward slash, so the pattern becomes
 			// ^rules\/eventrules.xml$ and matches zip entry names, which use "/". The pattern is
 			// lowercase and built without IgnoreCase.
-			string linux_root = string.Format("^{0}$", Path.Combine(LocalRulesFolderName, "EventRules.xml").ToLower().Replace("\\", "\\/"));
-			this.regexLocalRulesFileName = new Regex(linux_root, RegexOptions.Compiled);
+			string localRulesFilePattern = string.Format("^{0}$", Path.Combine(LocalRulesFolderName, "EventRules.xml").ToLower().Replace("\\", "\\/"));
+			this.regexLocalRulesFileName = new Regex(localRulesFilePattern, RegexOptions.Compiled);
 		}
 
 		#endregion
@@ -659,28 +659,28 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
 
 		private void CreateDirectories(string rulePackPath)
 		{
-			var wFolder = GetWindowsRulesFolder(rulePackPath);
-			if (!Directory.Exists(wFolder))
+			var windowsFolder = GetWindowsRulesFolder(rulePackPath);
+			if (!Directory.Exists(windowsFolder))
 			{
-				Directory.CreateDirectory(wFolder);
+				Directory.CreateDirectory(windowsFolder);
 			}
 
-			var wLocalfilesFolder = Path.Combine(wFolder, LocalRulesFolderName);
-			if (!Directory.Exists(wLocalfilesFolder))
+			var windowsLocalFilesFolder = Path.Combine(windowsFolder, LocalRulesFolderName);
+			if (!Directory.Exists(windowsLocalFilesFolder))
 			{
-				Directory.CreateDirectory(wLocalfilesFolder);
+				Directory.CreateDirectory(windowsLocalFilesFolder);
 			}
 
-			var lFolder = GetLinuxRulesFolder(rulePackPath);
-			if (!Directory.Exists(lFolder))
+			var linuxFolder = GetLinuxRulesFolder(rulePackPath);
+			if (!Directory.Exists(linuxFolder))
 			{
-				Directory.CreateDirectory(lFolder);
+				Directory.CreateDirectory(linuxFolder);
 			}
 
-			var lLocalfilesFolder = Path.Combine(lFolder, LocalRulesFolderName);
-			if (!Directory.Exists(lLocalfilesFolder))
+			var linuxLocalFilesFolder = Path.Combine(linuxFolder, LocalRulesFolderName);
+			if (!Directory.Exists(linuxLocalFilesFolder))
 			{
-				Directory.CreateDirectory(lLocalfilesFolder);
+				Directory.CreateDirectory(linuxLocalFilesFolder);
 			}
 		}
 

@@ -47,15 +47,15 @@ namespace VALVOLIX.Analyzer.Agent.Command.Implementations
         {
             var commandViaCmd = BuildCommandViaCmd(command);
             var outputStreamReader = RunCmdCommand(commandViaCmd);
-            string nOut = outputStreamReader.ReadToEnd();
+            string output = outputStreamReader.ReadToEnd();
             // The shell echoes its prompt and the typed line, so everything through the command
             // text is cut. If the text is not found, the whole output is kept.
-            int cmdIndex = nOut.IndexOf(commandViaCmd, StringComparison.Ordinal);
+            int cmdIndex = output.IndexOf(commandViaCmd, StringComparison.Ordinal);
             if (cmdIndex < 0)
             {
-                return nOut.Trim();
+                return output.Trim();
             }
-            return nOut.Substring(cmdIndex + commandViaCmd.Length).Trim();
+            return output.Substring(cmdIndex + commandViaCmd.Length).Trim();
         }
 
         public string RunAsync(string command)
@@ -63,20 +63,20 @@ namespace VALVOLIX.Analyzer.Agent.Command.Implementations
             try
             {
                 string commandViaCmd = BuildCommandViaCmd(command);
-                StreamReader sr = RunCmdCommand(commandViaCmd);
-                var aout = string.Empty;
+                StreamReader reader = RunCmdCommand(commandViaCmd);
+                var output = string.Empty;
                 DateTime start = DateTime.Now;
                 // Stops at end of output or after Timeout seconds, also while a line is still
                 // awaited.
-                var line = sr.ReadLineAsync();
+                var line = reader.ReadLineAsync();
                 while (line.Wait(TimeSpan.FromSeconds(Math.Max(0, Timeout - (DateTime.Now - start).TotalSeconds))) && line.Result != null)
                 {
-                    aout += line.Result + Environment.NewLine;
-                    line = sr.ReadLineAsync();
+                    output += line.Result + Environment.NewLine;
+                    line = reader.ReadLineAsync();
                 }
 
-                int cmdIndex = aout.IndexOf(commandViaCmd, StringComparison.Ordinal);
-                return cmdIndex >= 0 ? aout.Substring(cmdIndex + commandViaCmd.Length).Trim() : aout.Trim();
+                int cmdIndex = output.IndexOf(commandViaCmd, StringComparison.Ordinal);
+                return cmdIndex >= 0 ? output.Substring(cmdIndex + commandViaCmd.Length).Trim() : output.Trim();
             }
             catch (Exception ex)
             {

@@ -25,9 +25,9 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
         private bool needInit;
         private Func<string, int, int> onchange;
         private string path;
-        private Regex Reg;
+        private Regex maskRegex;
         private IoFileSystemWatcher watcher;
-        private int Sig;
+        private int sig;
 
         #endregion
 
@@ -48,7 +48,7 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
         public void Init(FileLogInfo info, string path, int sig, Func<string, int, int> onchange)
         {
             this.path = path;
-            this.Sig = sig;
+            this.sig = sig;
             this.info = info;
             this.onchange = onchange;
             DoInit();
@@ -86,7 +86,7 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
                 {
                     // Mask is used as raw regular-expression syntax, anchored to the whole name.
                     // An invalid pattern throws here, and the catch marks the checker for re-init.
-                    Reg = new Regex("^" + info.Mask + "$");
+                    maskRegex = new Regex("^" + info.Mask + "$");
                 }
                     // Only creation is subscribed, despite the handler's name. Changes and
                     // deletions are not reported.
@@ -106,11 +106,11 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
             log.Debug(string.Format("пришел файл :{0}", e.FullPath));
             // Matched against e.Name, which is relative to the watched path and includes the
             // subfolder when IncludeSubdirectories is on.
-            if (info.Exclude && !string.IsNullOrEmpty(info.Mask) && Reg.IsMatch(e.Name))
+            if (info.Exclude && !string.IsNullOrEmpty(info.Mask) && maskRegex.IsMatch(e.Name))
             {
                 return;
             }
-            onchange(e.FullPath, Sig);
+            onchange(e.FullPath, sig);
         }
 
         #endregion

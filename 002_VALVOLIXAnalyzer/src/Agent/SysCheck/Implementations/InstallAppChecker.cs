@@ -40,13 +40,13 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
 
         public List<string> GetInstallApplications()
         {
-            var lstResults = new List<string>();
+            var results = new List<string>();
             
             try
             {
                 // 32-bit versions are either Win32, AnyCPU, or x86 builds 
                 var resultOs = GetInstalledAppsInfo(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall");
-                lstResults.AddRange(resultOs);
+                results.AddRange(resultOs);
                 // In 64-bit operating systems, 32-bit apps have been added to a WOW6432Node registry node, so the scan above won't show them.
                 // so we need to scan the node again to get a complete set of 32-bit apps.
                 if (
@@ -55,7 +55,7 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
                     // On a 64-bit system both nodes are read. An entry present under both appears
                     // twice, but Compare only tests presence.
                     var resultX64 = GetInstalledAppsInfo(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall");
-                    lstResults.AddRange(resultX64);
+                    results.AddRange(resultX64);
                 }
             }
             catch (Exception ex)
@@ -63,7 +63,7 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
                 log.Error(ex);
             }
 
-            return lstResults;
+            return results;
         }
 
 
@@ -106,7 +106,7 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
 
         private List<string> GetInstalledAppsInfo(string registryKey)
         {
-            var lstResults = new List<string>();
+            var results = new List<string>();
             using (var key = Registry.LocalMachine.OpenSubKey(registryKey))
             {
                 // search in: CurrentVersionuninstall
@@ -116,13 +116,13 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
                     {
                         // A subkey can disappear between listing and opening.
                         if (subkey == null) continue;
-                        var apps = GetAppInfo(subkey, subkeyName);
-                        lstResults.Add(apps);
+                        var appInfo = GetAppInfo(subkey, subkeyName);
+                        results.Add(appInfo);
                     }
                 }
             }
 
-            return lstResults;
+            return results;
         }
 
     }

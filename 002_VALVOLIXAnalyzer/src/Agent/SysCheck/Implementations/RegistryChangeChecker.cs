@@ -121,8 +121,8 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
             if (dict.Count > 100)
                 
                 return false;
-            var sKeys = key.GetSubKeyNames();
-            foreach (string item in sKeys)
+            var subKeyNames = key.GetSubKeyNames();
+            foreach (string item in subKeyNames)
             {
                 using (RegistryKey subkey = key.OpenSubKey(item))
                 {

@@ -25,7 +25,7 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
 
         readonly StringBuilder stringbuilder = new StringBuilder();
 
-        private int iterator;
+        private int valueCount;
         private RegistryKey key;
 
         private Tuple<RegistryKey, byte[]> lastCheckSum;
@@ -82,7 +82,7 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
             // overlap.
             stringbuilder.Clear();
             stepHash = new byte[0];
-            iterator = 0;
+            valueCount = 0;
             return new Tuple<RegistryKey, byte[]>(key, GetHashByRegistryPath(key));
         }
 
@@ -98,31 +98,31 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
         {
             // Hive names are matched in upper case anywhere in the path, and the "HIVE\" prefix is
             // stripped. An unknown hive or a missing key yields null.
-            string npath = path.ToUpper();
+            string upperPath = path.ToUpper();
 
-            if (npath.Contains(@"HKEY_LOCAL_MACHINE"))
+            if (upperPath.Contains(@"HKEY_LOCAL_MACHINE"))
             {
-                return Registry.LocalMachine.OpenSubKey(npath.Replace("HKEY_LOCAL_MACHINE\\", string.Empty));
+                return Registry.LocalMachine.OpenSubKey(upperPath.Replace("HKEY_LOCAL_MACHINE\\", string.Empty));
             }
 
-            if (npath.Contains(@"HKEY_CURRENT_USER"))
+            if (upperPath.Contains(@"HKEY_CURRENT_USER"))
             {
-                return Registry.CurrentUser.OpenSubKey(npath.Replace("HKEY_CURRENT_USER\\", string.Empty));
+                return Registry.CurrentUser.OpenSubKey(upperPath.Replace("HKEY_CURRENT_USER\\", string.Empty));
             }
 
-            if (npath.Contains(@"HKEY_CLASSES_ROOT"))
+            if (upperPath.Contains(@"HKEY_CLASSES_ROOT"))
             {
-                return Registry.ClassesRoot.OpenSubKey(npath.Replace("HKEY_CLASSES_ROOT\\", string.Empty));
+                return Registry.ClassesRoot.OpenSubKey(upperPath.Replace("HKEY_CLASSES_ROOT\\", string.Empty));
             }
 
-            if (npath.Contains(@"HKEY_USERS"))
+            if (upperPath.Contains(@"HKEY_USERS"))
             {
-                return Registry.Users.OpenSubKey(npath.Replace("HKEY_USERS\\", string.Empty));
+                return Registry.Users.OpenSubKey(upperPath.Replace("HKEY_USERS\\", string.Empty));
             }
 
-            if (npath.Contains(@"HKEY_CURRENT_CONFIG"))
+            if (upperPath.Contains(@"HKEY_CURRENT_CONFIG"))
             {
-                return Registry.CurrentConfig.OpenSubKey(npath.Replace("HKEY_CURRENT_CONFIG\\", string.Empty));
+                return Registry.CurrentConfig.OpenSubKey(upperPath.Replace("HKEY_CURRENT_CONFIG\\", string.Empty));
             }
 
             return null;
@@ -150,8 +150,8 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
             foreach (string valueName in root.GetValueNames())
             {
                 // Flushing before appending keeps each block at most BlockSize values.
-                if (iterator >= BlockSize) StepCalc();
-                iterator++;
+                if (valueCount >= BlockSize) StepCalc();
+                valueCount++;
                 // A null value counts as empty. The name and value are joined with no separator.
                 stringbuilder.Append(string.Format("{0}{1}", valueName, root.GetValue(valueName) ?? string.Empty));
             }
@@ -160,7 +160,7 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
         private void StepCalc()
         {
             // Nothing has been appended since the last flush.
-            if (iterator == 0) return;
+            if (valueCount == 0) return;
 
             byte[] stepBytes = Encoding.UTF8.GetBytes(stringbuilder.ToString());
             var newHash = new byte[stepHash.Length + 16];
@@ -168,7 +168,7 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
             Array.Copy(md5.ComputeHash(stepBytes), 0, newHash, stepHash.Length, 16);
             stepHash = newHash;
             stringbuilder.Clear();
-            iterator = 0;
+            valueCount = 0;
         }
 
         #endregion
