@@ -11,7 +11,7 @@ namespace VALVOLIX.Contracts.ServiceContracts
     public interface IServerControlCallback
     {
         [OperationContract(IsOneWay = true)]
-        void HostAlertCollectionСhanged(HostAlertCollectionEventArgs eventArgs);
+        void HostAlertCollectionChanged(HostAlertCollectionEventArgs eventArgs);
 
         [OperationContract(IsOneWay = true)]
         void OrganizationCollectionChanged();
@@ -20,7 +20,7 @@ namespace VALVOLIX.Contracts.ServiceContracts
         void ServerModeChanged(ServerModeEventArgs eventArgs);
   
         [OperationContract(IsOneWay = true)]
-        void AuditCollectionСhanged();
+        void AuditCollectionChanged();
 
         [OperationContract(IsOneWay = true)]
         void ForceLogout(ForceLogoutEventArgs eventArgs);

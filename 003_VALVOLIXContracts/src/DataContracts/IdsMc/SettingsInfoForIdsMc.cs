@@ -141,7 +141,7 @@ namespace VALVOLIX.Contracts.DataContracts.IdsMc
             // out of the message. For example, notification on, proxy off and proxy port 3128 send
             // no proxyServerPort. Account, password and sender address are copied whatever the
             // switches say.
-            var result = new SettingsInfoForIdsMc
+            return new SettingsInfoForIdsMc
             {
                 AuditLifeTime = settings.AuditLifeTime,
                 MailPassword = settings.MailPassword,
@@ -164,8 +164,6 @@ namespace VALVOLIX.Contracts.DataContracts.IdsMc
                 MailAccount = settings.MailAccount,
                 LdapDomain = settings.LdapDomain
             };
-
-            return result;
         }
 
         /// <summary>
