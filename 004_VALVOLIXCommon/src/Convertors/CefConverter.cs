@@ -89,7 +89,7 @@ namespace VALVOLIX.Common.Convertors
 
 			// The budget is counted in UTF-8 bytes, not characters. For example, a 900-byte output
 			// leaves 300 bytes for the extension.
-			output = output + GetExtention(message, MaxSize - Encoding.UTF8.GetByteCount(output));
+			output = output + GetExtension(message, MaxSize - Encoding.UTF8.GetByteCount(output));
 			log.Debug(String.Format("Sending syslog message: {0}.", output));
 
 			return GetBytesUtf8WithTrim(output);
@@ -134,11 +134,10 @@ namespace VALVOLIX.Common.Convertors
 				resultValue = resultValue.Replace(s, " ");
 			}
 
-			var result = Encoding.UTF8.GetBytes(resultValue);
-			return result;
+			return Encoding.UTF8.GetBytes(resultValue);
 		}
 		
-		string GetExtention(CefMessage message, int lastSize)
+		string GetExtension(CefMessage message, int lastSize)
 		{
 			try
 			{
@@ -170,35 +169,35 @@ namespace VALVOLIX.Common.Convertors
 						return EventLogConverter.Create(monitoringMethod, message.Log.Log, "deviceFacility={1} cat={0}", lastSize);
 
 					case MonitoringMethod.InstallAppControl:
-						const string str0 = "deviceFacility=newsoft cat=InstallAppControl";
+						const string installAppFacility = "deviceFacility=newsoft cat=InstallAppControl";
 						log.Debug(String.Format("parsing-inst:{0}-{1}", lastSize, message.Log.Log));
 						// The prefix bytes are subtracted so the prefix plus the converter output
 						// stays within lastSize.
-						return str0 + InstallAppConverter.Create(message.Log.Log, lastSize - Encoding.UTF8.GetByteCount(str0));
+						return installAppFacility + InstallAppConverter.Create(message.Log.Log, lastSize - Encoding.UTF8.GetByteCount(installAppFacility));
 
 					case MonitoringMethod.CommandControl:
-						const string str1 = "deviceFacility=command_control cat=CommandControl";
+						const string commandFacility = "deviceFacility=command_control cat=CommandControl";
 						log.Debug(String.Format("parsing-command:{0}-{1}", lastSize, message.Log.Log));
-						return str1 + GetMsgParameter(message.Log.Log, lastSize - Encoding.UTF8.GetByteCount(str1));
+						return commandFacility + GetMsgParameter(message.Log.Log, lastSize - Encoding.UTF8.GetByteCount(commandFacility));
 
 					case MonitoringMethod.AppControl:
-						const string str2 = "deviceFacility=applog cat=AppControl";
+						const string appFacility = "deviceFacility=applog cat=AppControl";
 						log.Debug(String.Format("parsing-app:{0}-{1}", lastSize, message.Log.Log));
-						return str2 + GetMsgParameter(message.Log.Log, lastSize - Encoding.UTF8.GetByteCount(str2));
+						return appFacility + GetMsgParameter(message.Log.Log, lastSize - Encoding.UTF8.GetByteCount(appFacility));
 
 					case MonitoringMethod.NetAgentRules:
-						var str3 = String.Format("deviceFacility=snort cat=NetAgentRules{0}", GetSrcDstFromHostLog(message.Log.Log));
+						var netFacility = String.Format("deviceFacility=snort cat=NetAgentRules{0}", GetSrcDstFromHostLog(message.Log.Log));
 						log.Debug(String.Format("parsing-net:{0}-{1}", lastSize, message.Log.Log));
-						return str3 + NetConverter.Create(message.Log.Log, lastSize - Encoding.UTF8.GetByteCount(str3));
+						return netFacility + NetConverter.Create(message.Log.Log, lastSize - Encoding.UTF8.GetByteCount(netFacility));
 
 					case MonitoringMethod.FileHashControl:
 						log.Debug(String.Format("parsing-hash:{0}", message.Log.Log));
-						var str4 = message.Log.Log
+						var hashDetails = message.Log.Log
 									.Replace("file created: ", "filePath=")
 									.Replace("hash: ", "LantevanVALVOLIXFileHash=");
-						const string str5 = "deviceFacility=integritycontrol cat=SystemActivity";
+						const string hashFacility = "deviceFacility=integritycontrol cat=SystemActivity";
 						// Like the msg of the other methods, the hash details are sent whole or not at all.
-						return Encoding.UTF8.GetByteCount(str5 + " " + str4) <= lastSize ? str5 + " " + str4 : str5;
+						return Encoding.UTF8.GetByteCount(hashFacility + " " + hashDetails) <= lastSize ? hashFacility + " " + hashDetails : hashFacility;
 					default:
 						return "deviceFacility=none cat=none";
 				}
@@ -245,8 +244,8 @@ namespace VALVOLIX.Common.Convertors
 
 			// After removing "[**]", "text [x]" splits into "text " and "x", and "text " is
 			// returned.
-			var strArray = logMessage.Split(new char[] { '[', ']' }, StringSplitOptions.RemoveEmptyEntries);
-			if (strArray.Length > 1) return strArray[0];
+			var parts = logMessage.Split(new char[] { '[', ']' }, StringSplitOptions.RemoveEmptyEntries);
+			if (parts.Length > 1) return parts[0];
 
 			return message.Alert.SigId;
 		}

@@ -52,9 +52,9 @@ namespace VALVOLIX.Common.UnityUtils
       {
         if (value == null)
           return;
-        var d = value as IDisposable;
-        if (d != null)
-          d.Dispose();
+        var disposable = value as IDisposable;
+        if (disposable != null)
+          disposable.Dispose();
         value = null;
       }
     }

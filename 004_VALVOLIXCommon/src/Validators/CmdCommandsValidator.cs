@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+
 using VALVOLIX.Common.Abstract.Validators;
+using VALVOLIX.Common.Constants;
 
 namespace VALVOLIX.Common.Validators
 {
@@ -28,34 +30,34 @@ namespace VALVOLIX.Common.Validators
     {
       var singleCommands = new List<string>
       {
-        "driverquery",
-        "net use",
-        "netstat -nabop tcp | findstr LISTENING",
-        "netstat -nabop tcp",
-        "netstat -nabop udp",
-        "query session",
-        "route print -4",
-        "route print -6",
-        "wmic startup get Name,Location,User",
-        "wmic diskdrive get Model,Description,Status",
-        "wmic product get Name,Version,Vendor",
-        "wmic nic get Name,NetEnabled",
-        "wmic share"
+        CmdCommands.DriverQuery,
+        CmdCommands.NetListOfNetworkDisks,
+        CmdCommands.NetstatListeningTcpConnections,
+        CmdCommands.NetstatTcpConnections,
+        CmdCommands.NetstatUdpConnections,
+        CmdCommands.QuerySession,
+        CmdCommands.RouteTableIPv4,
+        CmdCommands.RouteTableIPv6,
+        CmdCommands.WmicListOfAutorunApplications,
+        CmdCommands.WmicListOfHardDiskDrives,
+        CmdCommands.WmicListOfInstalledProducts,
+        CmdCommands.WmicListOfNetworkInterfaces,
+        CmdCommands.WmicListOfShareFolders
       };
 
       var regexTemplates = new List<string>
       {
-        @"nslookup -q=ns %DNS%",
-        @"nslookup -q=ns %DNS% %IP%",
-        @"nslookup %DNS%",
-        @"nslookup %DNS% %IP%",
-        @"nslookup -q=mx %DNS%",
-        @"nslookup -q=mx %DNS% %IP%",
-        @"nslookup -q=ptr %IP%",
-        @"nslookup -q=ptr %IP% %IP%",
-        @"nslookup -type=srv _ldap._tcp.%DNS% | findstr ""internet address""",
-        @"ping %IP%",
-        @"tracert -d %IP%"
+        CmdCommands.NslookupAuthoritativeDnsUsingDefaultServerTemplate,
+        CmdCommands.NslookupAuthoritativeDnsUsingServerIpTemplate,
+        CmdCommands.NslookupDnsUsingDefaultServerTemplate,
+        CmdCommands.NslookupDnsUsingServerIpTemplate,
+        CmdCommands.NslookupEmailServersUsingDefaultServerTemplate,
+        CmdCommands.NslookupEmailServersUsingServerIpTemplate,
+        CmdCommands.NslookupIpUsingDefaultServerTemplate,
+        CmdCommands.NslookupIpUsingServerIpTemplate,
+        CmdCommands.NslookupListOfActiveDirectoryDomainControllersTemplate,
+        CmdCommands.PingTemplate,
+        CmdCommands.TraceRouteTemplate
       };
 
       // Template text is matched literally: it is escaped, then %IP% and %DNS% are replaced by

@@ -141,7 +141,7 @@ namespace VALVOLIX.Common.ViPNet
       log.Debug("Read {0} bytes from socket.", length);
       const int piece = 16384;
       byte[] data = new byte[length];
-      int totalReceived = 0, countOfWaitingMs = 5;
+      int totalReceived = 0, retriesLeft = 5;
       while (totalReceived < length)
       {
         var nowRemained = length - totalReceived;
@@ -150,9 +150,9 @@ namespace VALVOLIX.Common.ViPNet
         log.Debug("Requested length {0}. Start {1}. ReadLen {2}. Current length {3}.", length, totalReceived, receive, received);
         if (received == 0)
         {
-          if (countOfWaitingMs == 0)
+          if (retriesLeft == 0)
             return null;
-          countOfWaitingMs--;
+          retriesLeft--;
           Thread.Sleep(100);
         }
 
@@ -185,7 +185,7 @@ namespace VALVOLIX.Common.ViPNet
       };
 
       var index = 8;
-      var rowsLen = new List<int>();
+      var columnLengths = new List<int>();
       var rowLength = 0;
 
       for (var i = 0; i < cols; i++)
@@ -194,7 +194,7 @@ namespace VALVOLIX.Common.ViPNet
         response.ColumnIds.Add(colId);
         index += 4;
         var colLen = BitConverter.ToInt32(body, index);
-        rowsLen.Add(colLen);
+        columnLengths.Add(colLen);
         rowLength += colLen;
         index += 4;
       }
@@ -209,12 +209,12 @@ namespace VALVOLIX.Common.ViPNet
       for (var i = 0; i < rows; i++)
       {
         var row = new List<byte[]>();
-        foreach (var colLen in rowsLen)
+        foreach (var colLen in columnLengths)
         {
           // Cells are cut in column order, and each row uses rowLength bytes.
-          byte[] valInfo = data.Skip(index).Take(colLen).ToArray();
+          byte[] value = data.Skip(index).Take(colLen).ToArray();
           index += colLen;
-          row.Add(valInfo);
+          row.Add(value);
         }
 
         response.Data.Add(row);

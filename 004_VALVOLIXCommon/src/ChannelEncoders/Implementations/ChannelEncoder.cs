@@ -56,8 +56,7 @@ namespace VALVOLIX.Common.ChannelEncoders.Implementations
         {
             var hostIdSize = Guid.Empty.ToByteArray().Length;
             var hostIdData = data.Take(hostIdSize).ToArray();
-            var bn=new Guid(hostIdData);
-            return bn;
+            return new Guid(hostIdData);
         }
     }
 }

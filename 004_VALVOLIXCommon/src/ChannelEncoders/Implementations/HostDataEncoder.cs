@@ -61,13 +61,13 @@ namespace VALVOLIX.Common.ChannelEncoders.Implementations
                 return null;
             }
 
-            var str = EncodingConstants.DataEncoding.GetChars(data.Skip(1).ToArray())
+            var chars = EncodingConstants.DataEncoding.GetChars(data.Skip(1).ToArray())
                 .Select(x => x == 0 ? ' ' : x).ToArray();
             using (var memoryStream = new MemoryStream())
             {
                 using (var streamWriter = new StreamWriter(memoryStream))
                 {
-                    streamWriter.Write(str);
+                    streamWriter.Write(chars);
                     streamWriter.Flush();
                     memoryStream.Position = 0;
                     return serializer.ReadObject(memoryStream);

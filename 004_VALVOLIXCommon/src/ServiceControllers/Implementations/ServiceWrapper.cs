@@ -8,7 +8,7 @@ namespace VALVOLIX.Common.ServiceControllers.Implementations
 {
 	public class ServiceWrapper : ServiceBase
 	{
-		private const string EventLogSourse = "Lantevan";
+		private const string EventLogSource = "Lantevan";
 
 		private IHybridLaunchApplication HybridLaunchApplication { get; }
 		
@@ -71,9 +71,9 @@ namespace VALVOLIX.Common.ServiceControllers.Implementations
 			ServiceName = HybridLaunchApplication.Name;
 			AutoLog = false;
 
-			if (!EventLog.SourceExists(EventLogSourse))
-				EventLog.CreateEventSource(EventLogSourse, HybridLaunchApplication.Name.Replace(" ", string.Empty));
-			eventLog.Source = EventLogSourse;
+			if (!EventLog.SourceExists(EventLogSource))
+				EventLog.CreateEventSource(EventLogSource, HybridLaunchApplication.Name.Replace(" ", string.Empty));
+			eventLog.Source = EventLogSource;
 		}
 
 		private void KillStarter()

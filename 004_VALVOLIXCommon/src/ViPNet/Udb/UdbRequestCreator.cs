@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+using VALVOLIX.Common.ViPNet.Enums;
+
 namespace VALVOLIX.Common.ViPNet.Udb
 {
   public class UdbRequestCreator
@@ -40,7 +42,7 @@ namespace VALVOLIX.Common.ViPNet.Udb
       ushort reserved = 0;
       // With one column this gives 8 + 8 + 12 + 2 + 2 = 32.
       uint sqlRequestLen = 8 + (columnsCount * 8) + 12 + 2 + 2;
-      var columnId = BitConverter.GetBytes(300);
+      var columnId = BitConverter.GetBytes((int)UdbCommandIds.GET_IDNAMES);
 
       // Fields are sent in list order, in BitConverter's machine byte order, which is
       // little-endian on x86 and x64.
@@ -71,7 +73,7 @@ namespace VALVOLIX.Common.ViPNet.Udb
       ushort escapeCharsCount = 0;
       ushort reserved = 0;
       uint sqlRequestLen = 8 + (columnsCount * 8) + 12 + 2 + 2;
-      var columnId = BitConverter.GetBytes(1);
+      var columnId = BitConverter.GetBytes((int)UdbCommandIds.GET_SYSINFO);
 
       var requestData = new List<byte[]>
       {

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
+using VALVOLIX.Common.ViPNet.Enums;
+
 namespace VALVOLIX.Common.ViPNet.Udb
 {
   public class UdbResponseParser
@@ -21,23 +23,23 @@ namespace VALVOLIX.Common.ViPNet.Udb
       return ParseSysInfoRow(response.ColumnIds, response.Data.First());
     }
 
-    private ViPNetNodeInfo ParseIdNamesRow(List<int> colunmIds, List<byte[]> data)
+    private ViPNetNodeInfo ParseIdNamesRow(List<int> columnIds, List<byte[]> data)
     {
       var info = new ViPNetNodeInfo();
-      for (var i = 0; i < colunmIds.Count; i++)
+      for (var i = 0; i < columnIds.Count; i++)
       {
-        var id = colunmIds.ElementAt(i);
+        var id = columnIds.ElementAt(i);
         var value = data.ElementAt(i);
         switch (id)
         {
-          case 1:
+          case (int)IdNamesResponseColumns.GIDNAMES_ID:
             // Bytes are reversed before hex conversion, e.g. 01 02 03 04 gives "04030201".
             info.ViPNetAddress = BitConverter.ToString(value.Reverse().ToArray()).Replace("-", "");
             break;
-          case 2:
+          case (int)IdNamesResponseColumns.GIDNAMES_NAME:
             info.Name = ParseString(value);
             break;
-          case 3:
+          case (int)IdNamesResponseColumns.GIDNAMES_IPLIST:
             info.IpAddresses = ParseIpAddresses(value);
             break;
         }
@@ -79,28 +81,28 @@ namespace VALVOLIX.Common.ViPNet.Udb
       return Encoding.Default.GetString(data).Trim().Trim('\0');
     }
 
-    private ViPNetSysInfo ParseSysInfoRow(List<int> colunmIds, List<byte[]> data)
+    private ViPNetSysInfo ParseSysInfoRow(List<int> columnIds, List<byte[]> data)
     {
-      const int loginUser = 25;
-      const int takenChainUser = 26;
-      const int takenTokenUser = 27;
-      const int lastTime = 37;
-      const int loginName = 28;
-      const int hostName = 31;
-      const int name = 7;
-      const int netName = 29;
-      const int lastColumn = 30;
+      const int loginUser = (int)GetSysInfoResponseColumns.GINFO_ABN_NAME;
+      const int takenChainUser = (int)GetSysInfoResponseColumns.GINFO_NET_NUM;
+      const int takenTokenUser = (int)GetSysInfoResponseColumns.GINFO_LIC_OWNER;
+      const int lastTime = (int)GetSysInfoResponseColumns.GIINFO_USERACT;
+      const int loginName = (int)GetSysInfoResponseColumns.GINFO_USERNAME;
+      const int hostName = (int)GetSysInfoResponseColumns.GINFO_HOSTNAME;
+      const int name = (int)GetSysInfoResponseColumns.GINFO_NAME;
+      const int netName = (int)GetSysInfoResponseColumns.GINFO_NETNAME;
+      const int lastColumn = (int)GetSysInfoResponseColumns.GINFO_IPONLY;
 
       var info = new ViPNetSysInfo();
 
       string username = string.Empty;
       string systemname = string.Empty;
 
-      for (var i = 0; i < colunmIds.Count; i++)
+      for (var i = 0; i < columnIds.Count; i++)
       {
         var value = data.ElementAt(i);
 
-        switch (colunmIds.ElementAt(i))
+        switch (columnIds.ElementAt(i))
         {
           case takenChainUser:
           case takenTokenUser:
