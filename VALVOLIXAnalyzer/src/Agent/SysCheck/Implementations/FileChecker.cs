@@ -3,13 +3,7 @@ using VALVOLIX.Analyzer.Agent.SysCheck;
 using VALVOLIX.Contracts.DataContracts;
 using NLog;
 
-using IoFile = System.IO.File;
-using IoDirectory = System.IO.Directory;
-using IoPath = System.IO.Path;
-using IoFileSystemWatcher = System.IO.FileSystemWatcher;
-using IoRenamedEventArgs = System.IO.RenamedEventArgs;
-using IoFileSystemEventArgs = System.IO.FileSystemEventArgs;
-using IoNotifyFilters = System.IO.NotifyFilters;
+using System.IO;
 
 namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
 {
@@ -24,7 +18,7 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
         private bool needInit;
         private Func<string, int> onchange;
 
-        private IoFileSystemWatcher watcher;
+        private FileSystemWatcher watcher;
 
         #region Implementation of IFileChecker
 
@@ -73,7 +67,7 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
         {
             // A missing folder is not an error. needInit stays true, so CheckReInit keeps retrying
             // until the folder exists.
-            if (!IoDirectory.Exists(info.Path))
+            if (!Directory.Exists(info.Path))
             {
                 needInit = true;
                 return;
@@ -84,12 +78,12 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
                 // With Exclude set, every file is watched and the mask is applied in the handlers
                 // instead.
                 watcher?.Dispose();
-                watcher = new IoFileSystemWatcher
+                watcher = new FileSystemWatcher
                               {
                                   Path = info.Path,
                                   NotifyFilter =
-                                      IoNotifyFilters.FileName | IoNotifyFilters.DirectoryName | IoNotifyFilters.LastWrite |
-                                      IoNotifyFilters.LastAccess,
+                                      NotifyFilters.FileName | NotifyFilters.DirectoryName | NotifyFilters.LastWrite |
+                                      NotifyFilters.LastAccess,
                                   Filter =
                                       string.IsNullOrEmpty(info.Mask) || info.Exclude ? "*.*" : info.Mask,
                                   IncludeSubdirectories = info.Recursive
@@ -118,23 +112,23 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
             }
         }
 
-        private void OnChanged(object source, IoFileSystemEventArgs e)
+        private void OnChanged(object source, FileSystemEventArgs e)
         {
             // Only the extension is compared. "*.log" becomes ".log", and any extension containing
             // it is skipped, so "a.logx" (".logx") is skipped too. A mask without "*." is used as
             // written.
-            if (info.Exclude && !string.IsNullOrEmpty(info.Mask) && IoPath.GetExtension(e.FullPath).Contains(info.Mask.Replace("*.", ".")))
+            if (info.Exclude && !string.IsNullOrEmpty(info.Mask) && Path.GetExtension(e.FullPath).Contains(info.Mask.Replace("*.", ".")))
             {
                 return;
             }
             onchange(string.Format("{0} - {1}", e.ChangeType, e.FullPath));
         }
 
-        private void OnRenamed(object source, IoRenamedEventArgs e)
+        private void OnRenamed(object source, RenamedEventArgs e)
         {
             // The old name decides. With "*.log" excluded, a.log renamed to a.txt is skipped, and
             // a.txt renamed to a.log is reported.
-            if (info.Exclude && !string.IsNullOrEmpty(info.Mask) && IoPath.GetExtension(e.OldFullPath).Contains(info.Mask.Replace("*.", ".")))
+            if (info.Exclude && !string.IsNullOrEmpty(info.Mask) && Path.GetExtension(e.OldFullPath).Contains(info.Mask.Replace("*.", ".")))
             {
                 return;
             }

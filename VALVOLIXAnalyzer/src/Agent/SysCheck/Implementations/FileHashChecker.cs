@@ -3,12 +3,7 @@ using System.Text.RegularExpressions;
 using VALVOLIX.Analyzer.Agent.SysCheck;
 using VALVOLIX.Contracts.DataContracts;
 using NLog;
-using IoFile = System.IO.File;
-using IoDirectory = System.IO.Directory;
-using IoPath = System.IO.Path;
-using IoFileSystemWatcher = System.IO.FileSystemWatcher;
-using IoFileSystemEventArgs = System.IO.FileSystemEventArgs;
-using IoNotifyFilters = System.IO.NotifyFilters;
+using System.IO;
 
 namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
 {
@@ -26,7 +21,7 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
         private Func<string, int, int> onchange;
         private string path;
         private Regex maskRegex;
-        private IoFileSystemWatcher watcher;
+        private FileSystemWatcher watcher;
         private int sig;
 
         #endregion
@@ -74,10 +69,10 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
             {
                 // With Exclude set, the watcher takes every file ("*.*") and Mask becomes an
                 // exclusion pattern instead. An empty Mask also means every file.
-                watcher = new IoFileSystemWatcher
+                watcher = new FileSystemWatcher
                 {
                     Path = path,
-                    NotifyFilter = IoNotifyFilters.FileName | IoNotifyFilters.LastWrite | IoNotifyFilters.LastAccess,
+                    NotifyFilter = NotifyFilters.FileName | NotifyFilters.LastWrite | NotifyFilters.LastAccess,
                     Filter =
                         string.IsNullOrEmpty(info.Mask) || info.Exclude ? "*.*" : info.Mask,
                     IncludeSubdirectories = info.Recursive
@@ -101,7 +96,7 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
             }
         }
 
-        private void OnChanged(object source, IoFileSystemEventArgs e)
+        private void OnChanged(object source, FileSystemEventArgs e)
         {
             log.Debug(string.Format("пришел файл :{0}", e.FullPath));
             // Matched against e.Name, which is relative to the watched path and includes the
