@@ -234,10 +234,10 @@ namespace VALVOLIX.Tests
 
             var otherPair = new AsymmetricKeyManager().CreateKeyPair();
             var response = new ConnectionResponse { Key = "agent-key", Config = new HostConfig { PollPeriod = 9 } };
-            Assert.Null(manager.ProcessReponse(keys.Encrypt(otherPair.Item1, JsonTools.Encode(response))));
+            Assert.Null(manager.ProcessResponse(keys.Encrypt(otherPair.Item1, JsonTools.Encode(response))));
             Assert.NotEqual("agent-key", settings.Key);
 
-            var config = manager.ProcessReponse(keys.Encrypt(keys.Pair.Item1, JsonTools.Encode(response)));
+            var config = manager.ProcessResponse(keys.Encrypt(keys.Pair.Item1, JsonTools.Encode(response)));
             Assert.Equal(9, config.PollPeriod);
             Assert.Equal("agent-key", settings.Key);
             settings.Key = string.Empty;

@@ -213,7 +213,7 @@ namespace VALVOLIX.Agent.Communications.Implementations
                 return false;
             }
 
-            var config = this.InitialConnectionManager.ProcessReponse(response);
+            var config = this.InitialConnectionManager.ProcessResponse(response);
             if (config == null)
             {
                 return false;

@@ -63,7 +63,7 @@ namespace VALVOLIX.Agent.Communications.Implementations
         public byte[] CreateRequest()
         {
             // A new key pair is made for each request, and the private half is kept for
-            // ProcessReponse. A second CreateRequest before the reply replaces it, so the earlier
+            // ProcessResponse. A second CreateRequest before the reply replaces it, so the earlier
             // reply can no longer be decrypted.
             var pair = AsymmetricKeyManager.CreateKeyPair();
             privateKey = pair.Item2;
@@ -100,7 +100,7 @@ namespace VALVOLIX.Agent.Communications.Implementations
         /// </summary>
         /// <param name="data">Бинарный ответ.</param>
         /// <returns>Конфигурация.</returns>
-        public HostConfig ProcessReponse(byte[] data)
+        public HostConfig ProcessResponse(byte[] data)
         {
             // If decryption fails, or the JSON cannot be decoded, null is returned and no key is
             // stored.
