@@ -25,21 +25,21 @@ namespace VALVOLIX.Common.Convertors
         /// recognised event ID appends its required fields, then an optional group; on overflow the
         /// last prefix that fit is returned. A blank message gives the bare template. Non-XML or
         /// unparsable input gives the template plus the raw text as msg. An unrecognised ID gives
-        /// an empty string. defaultExtTemplate is formatted with the category and cs1Label as
+        /// an empty string. defaultExtTemplate is formatted with the category and deviceFacility as
         /// arguments 0 and 1.
         /// </summary>
         public static string Create(MonitoringMethod method, string logMessage, string defaultExtTemplate, int lastSize)
         {
-            string cs1Label = "eventlog";
+            string deviceFacility = "eventlog";
 
             // For a blank message only the template is returned, and its size is not checked
             // against lastSize.
             if (string.IsNullOrWhiteSpace(logMessage))
-                return string.Format(defaultExtTemplate, method.GetCategory(), cs1Label);
+                return string.Format(defaultExtTemplate, method.GetCategory(), deviceFacility);
 
             if (logMessage.StartsWith("<Event") == false)
             {
-                string ext = string.Format(defaultExtTemplate, method.GetCategory(), cs1Label);
+                string ext = string.Format(defaultExtTemplate, method.GetCategory(), deviceFacility);
                 // The remaining budget is lastSize minus the template's bytes. For example,
                 // lastSize 1000 and a 120-byte template leave 880 bytes for " msg=...".
                 return ext + GetMsgParameter(logMessage, lastSize - Encoding.UTF8.GetByteCount(ext));
@@ -60,7 +60,7 @@ namespace VALVOLIX.Common.Convertors
             // out as msg, exactly as for non-XML input.
             if (eventLog == null)
             {
-                string ext = string.Format(defaultExtTemplate, method.GetCategory(), cs1Label);
+                string ext = string.Format(defaultExtTemplate, method.GetCategory(), deviceFacility);
                 return ext + GetMsgParameter(logMessage, lastSize - Encoding.UTF8.GetByteCount(ext));
             }
 
@@ -83,7 +83,7 @@ namespace VALVOLIX.Common.Convertors
             {
                 // The category is fixed to UserChangesControl here. The method argument only affects the
                 // fallback outputs above.
-                result = string.Format(defaultExtTemplate, MonitoringMethod.UserChangesControl.GetCategory(), cs1Label);
+                result = string.Format(defaultExtTemplate, MonitoringMethod.UserChangesControl.GetCategory(), deviceFacility);
                 sb.Append(result);
                 sb.Append(" duser=" + GetDataByName(eventLog, "MemberName").ExtSubstring(50));
                 sb.Append(" suser=" + GetDataByName(eventLog, "SubjectUserName").ExtSubstring(50));
@@ -121,7 +121,7 @@ namespace VALVOLIX.Common.Convertors
             {
                 case "4624":
                     // вход учетной записи в систему
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.LoginControl.GetCategory(), cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.LoginControl.GetCategory(), deviceFacility);
                     sb.Append(result);
                     sb.Append(" duser=" +
                               GetDataByName(eventLog, "TargetUserName").ExtSubstring(50));
@@ -148,7 +148,7 @@ namespace VALVOLIX.Common.Convertors
                     return sb.ToString();
                 case "4625":
                     // не выполнена попытка входа в систему с использованием учетной записи
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.LoginControl.GetCategory(), cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.LoginControl.GetCategory(), deviceFacility);
                     sb.Append(result);
                     sb.Append(" duser=" +
                               GetDataByName(eventLog, "TargetUserName").ExtSubstring(50));
@@ -197,7 +197,7 @@ namespace VALVOLIX.Common.Convertors
                 // the bare template. These fields have no length cap.
                 case "1102":
                     // очищен журнал событий безопасности
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), deviceFacility);
                     sb.Append(result);
                     sb.Append(" suser=" +
                               GetDataByName(eventLog, "SubjectUserName"));
@@ -215,7 +215,7 @@ namespace VALVOLIX.Common.Convertors
                     return sb.ToString();
                 case "4672":
                     // выдача специальных привилегий учетной записи
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.LoginControl.GetCategory(), cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.LoginControl.GetCategory(), deviceFacility);
                     sb.Append(result);
                     sb.Append(" suser=" +
                               GetDataByName(eventLog, "SubjectUserName").ExtSubstring(50));
@@ -240,7 +240,7 @@ namespace VALVOLIX.Common.Convertors
                     // учетная запись пользователя создана
                 case "4726":
                     // учетная запись пользователя удалена
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.UserChangesControl.GetCategory(), cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.UserChangesControl.GetCategory(), deviceFacility);
                     sb.Append(result);
                     sb.Append(" duser=" + GetDataByName(eventLog, "TargetUserName").ExtSubstring(50));
                     sb.Append(" suser=" +
@@ -269,7 +269,7 @@ namespace VALVOLIX.Common.Convertors
                     // сессия подключена в заново
                 case "4779":
                     // сессия отключена
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), deviceFacility);
                     sb.Append(result);
                     sb.Append(" suser=" +
                               GetDataByName(eventLog, "AccountName"));
@@ -295,7 +295,7 @@ namespace VALVOLIX.Common.Convertors
 
                 case "11":
                     // WMI операция
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), deviceFacility);
                     sb.Append(result);
                     sb.Append(" suser=" + GetDataByName(eventLog, "User"));
                     sb.Append(" LantevanVALVOLIXWmiOperation= " + GetDataByName(eventLog, "Operation"));
@@ -319,7 +319,7 @@ namespace VALVOLIX.Common.Convertors
                         return string.Empty;
                     }
 
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), deviceFacility);
                     sb.Append(result);
                     // Data names are matched exactly, so these Russian names, including the
                     // backslash paths below, must equal the Name attributes in the record.
@@ -355,7 +355,7 @@ namespace VALVOLIX.Common.Convertors
                     // учетная запись заблокирована (в источнике был журнал Security)
                     if (eventLog.System.Channel == "Security")
                     {
-                        result = string.Format(defaultExtTemplate, MonitoringMethod.UserChangesControl.GetCategory(), cs1Label);
+                        result = string.Format(defaultExtTemplate, MonitoringMethod.UserChangesControl.GetCategory(), deviceFacility);
                         sb.Append(result);
                         sb.Append(" suid=" + GetDataByName(eventLog, "SubjectUserSid"));
                         sb.Append(" suser=" +
@@ -382,7 +382,7 @@ namespace VALVOLIX.Common.Convertors
                     }
 
                     // запись из Directory Service
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.UserChangesControl.GetCategory(), cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.UserChangesControl.GetCategory(), deviceFacility);
                     sb.Append(result);
                     sb.Append(" duser=" + GetDataByName(eventLog, "TargetUserName").ExtSubstring(50));
                     if (Encoding.UTF8.GetByteCount(sb.ToString()) > lastSize)
@@ -403,7 +403,7 @@ namespace VALVOLIX.Common.Convertors
                     return sb.ToString();
                 case "4657":
                     // изменение значения ключа реестра
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.RegeditControl.GetCategory(), cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.RegeditControl.GetCategory(), deviceFacility);
                     sb.Append(result);
                     sb.Append(" LantevanVALVOLIXRegistryPath=" + GetDataByName(eventLog, "ObjectName").ExtSubstring(255));
                     sb.Append(" LantevanVALVOLIXRegistryKey=" + GetDataByName(eventLog, "ObjectValueName").ExtSubstring(128));
@@ -452,7 +452,7 @@ namespace VALVOLIX.Common.Convertors
                     // предпринята попытка доступа к объекту
                     if (eventLog.System.Channel == "Security")
                     {
-                        result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), cs1Label);
+                        result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), deviceFacility);
                         sb.Append(result);
                         sb.Append(" LantevanVALVOLIXObjectName= " + GetDataByName(eventLog, "ObjectName").ExtSubstring(255));
                         sb.Append(" sproc=" + GetDataByName(eventLog, "ProcessName").ExtSubstring(128));
@@ -478,7 +478,7 @@ namespace VALVOLIX.Common.Convertors
                     }
 
                     // запись из Microsoft-Windows-Audit-API-Events/Operational
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.FileControl.GetCategory(), cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.FileControl.GetCategory(), deviceFacility);
                     sb.Append(result);
                     sb.Append(" filePath=" + GetDataByName(eventLog, "ObjectName"));
                     sb.Append(" sproc=" + GetDataByName(eventLog, "ProcessName"));
@@ -515,7 +515,7 @@ namespace VALVOLIX.Common.Convertors
 
                 case "4656":
                     // запрошен дескриптор с возможностью доступа к объекту
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.FileControl.GetCategory(), cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.FileControl.GetCategory(), deviceFacility);
                     sb.Append(result);
                     sb.Append(" filePath=" + GetDataByName(eventLog, "ObjectName"));
                     sb.Append(" sproc=" + GetDataByName(eventLog, "ProcessName"));
@@ -549,7 +549,7 @@ namespace VALVOLIX.Common.Convertors
                     return sb.ToString();
                 case "4697":
                     // установка сервиса
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), deviceFacility);
                     sb.Append(result);
                     sb.Append(" sourceServiceName=" + GetDataByName(eventLog, "ServiceName").ExtSubstring(50));
                     sb.Append(" LantevanVALVOLIXServiceFileName=" + GetDataByName(eventLog, "ServiceFileName").ExtSubstring(255));
@@ -577,7 +577,7 @@ namespace VALVOLIX.Common.Convertors
                     return sb.ToString();
                 case "4698":
                     // создание задачи планировщика
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), deviceFacility);
                     sb.Append(result);
                     sb.Append(" LantevanVALVOLIXTaskName=" + GetDataByName(eventLog, "TaskName").ExtSubstring(128));
 
@@ -621,7 +621,7 @@ namespace VALVOLIX.Common.Convertors
                     return sb.ToString();
                 case "7040":
                     // изменен тип запуска службы
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), deviceFacility);
                     sb.Append(result);
                     // param1 to param3 are required here; param4 is the only optional field.
                     sb.Append(" sourceServiceName=" + GetDataByName(eventLog, "param1").ExtSubstring(255));
@@ -644,7 +644,7 @@ namespace VALVOLIX.Common.Convertors
                     return sb.ToString();
                 case "3010":
                     // запрос DNS
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), deviceFacility);
                     sb.Append(result);
                     sb.Append(" LantevanVALVOLIXDomaiQueryName = " + GetDataByName(eventLog, "QueryName"));
                     sb.Append(" LantevanVALVOLIXDomaiQueryType = " + GetDataByName(eventLog, "QueryType"));
@@ -662,7 +662,7 @@ namespace VALVOLIX.Common.Convertors
                     // установлена служба
                     if (eventLog.System.Channel == "System")
                     {
-                        result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), cs1Label);
+                        result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), deviceFacility);
                         sb.Append(result);
                         sb.Append(" sourceServiceName= " + GetDataByName(eventLog, "ServiceName"));
                         sb.Append(" LantevanVALVOLIXServiceFileName = " + GetDataByName(eventLog, "ImagePath"));
@@ -687,7 +687,7 @@ namespace VALVOLIX.Common.Convertors
                     }
 
                     // запись из Microsoft-Windows-Services/Operational
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.SystemActivity.GetCategory(), deviceFacility);
                     sb.Append(result);
                     sb.Append(" sourceServiceName=" + GetDataByName(eventLog, "param1"));
                     sb.Append(" LantevanVALVOLIXServiceStartTypeOldValue=" + GetDataByName(eventLog, "param2"));
@@ -709,7 +709,7 @@ namespace VALVOLIX.Common.Convertors
                     return sb.ToString();
                 case "4688":
                     // запуск процесса
-                    result = string.Format(defaultExtTemplate, MonitoringMethod.ProcessControl.GetCategory(), cs1Label);
+                    result = string.Format(defaultExtTemplate, MonitoringMethod.ProcessControl.GetCategory(), deviceFacility);
                     sb.Append(result);
                     sb.Append(" sproc=" + GetDataByName(eventLog, "NewProcessName").ExtSubstring(128));
                     sb.Append(" LantevanVALVOLIXCommandLine=" + GetDataByName(eventLog, "CommandLine").ExtSubstring(255));

@@ -169,7 +169,7 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
                 return;
             }
 
-            var sec = Directory.GetAccessControl(fileSystemAudit.ControledPath, AccessControlSections.Audit);
+            var security = Directory.GetAccessControl(fileSystemAudit.ControledPath, AccessControlSections.Audit);
 
             // Only items with Succeed set are used, and the rule below audits success only. Denied
             // is ignored for folders.
@@ -182,13 +182,13 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
 
             // With subfolders, the rule applies to the whole tree. Without, NoPropagateInherit
             // limits it to the folder and the files directly in it.
-            sec.AddAuditRule(new FileSystemAuditRule(everyone, rights.Value, 
+            security.AddAuditRule(new FileSystemAuditRule(everyone, rights.Value, 
                 fileSystemAudit.IncludeSubfolders ? InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit : InheritanceFlags.ObjectInherit, 
                 fileSystemAudit.IncludeSubfolders ? PropagationFlags.None : PropagationFlags.NoPropagateInherit, AuditFlags.Success));
 
             // The descriptor has to be written before the exclusions run, because RemoveRule reads
             // it again from disk.
-            SetAccessToDirectory(fileSystemAudit, sec);
+            SetAccessToDirectory(fileSystemAudit, security);
 
             // Удаление запрещенных объектов из под политики аудита.
             foreach (var item in fileSystemAudit.ExceptionPaths)
@@ -240,24 +240,24 @@ namespace VALVOLIX.Analyzer.Processors.Implementations
                 return;
             }
 
-            var sec = Directory.GetAccessControl(item.ControledPath, AccessControlSections.Audit);
+            var security = Directory.GetAccessControl(item.ControledPath, AccessControlSections.Audit);
             // Removes every explicit audit rule for Everyone, whatever its rights, inheritance or
             // flags.
-            sec.PurgeAuditRules(everyone);
+            security.PurgeAuditRules(everyone);
 
-            SetAccessToDirectory(item, sec);
+            SetAccessToDirectory(item, security);
         }
 
         /// <summary>
         /// Обновляет права доступа на папку.
         /// </summary>
         /// <param name="fileSystemAudit">Данные о политики.</param>
-        /// <param name="sec">Разрешения на папку.</param>
-        private void SetAccessToDirectory(FileSystemAudit fileSystemAudit, DirectorySecurity sec)
+        /// <param name="security">Разрешения на папку.</param>
+        private void SetAccessToDirectory(FileSystemAudit fileSystemAudit, DirectorySecurity security)
         {
             log.Debug($"Set access to directory started: {fileSystemAudit.ControledPath}");
             // Writes the whole modified descriptor back to the directory.
-            Directory.SetAccessControl(fileSystemAudit.ControledPath, sec);
+            Directory.SetAccessControl(fileSystemAudit.ControledPath, security);
             log.Debug($"Set access to directory finished: {fileSystemAudit.ControledPath}");
         }
     }

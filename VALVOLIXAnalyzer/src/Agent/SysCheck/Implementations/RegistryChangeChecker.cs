@@ -130,8 +130,7 @@ namespace VALVOLIX.Analyzer.Agent.SysCheck.Implementations
                     {
                         continue;
                     }
-                    bool res = Read(subkey, ref dict);
-                    if (!res)
+                    if (!Read(subkey, ref dict))
                         return false;
                 }
             }
